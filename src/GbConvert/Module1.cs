@@ -1,0 +1,690 @@
+using System;
+using System.Text;
+using System.Collections;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace GbConvert
+{
+    internal class Module1
+    {
+        [DllImport("Gbfunc.dll", EntryPoint="GbTagTypeDirect")]
+        public static extern int GbTagTypeDirect(int Index, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbWitness")]
+        public static extern int GbWitness(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbTask")]
+        public static extern int GbTask(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbRepository")]
+        public static extern int GbRepository(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbSource")]
+        public static extern int GbSource(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbCitation")]
+        public static extern int GbCitation(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbPlaces")]
+        public static extern int GbPlaces(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbTagType")]
+        public static extern int GbTagType(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbExhibit")]
+        public static extern int GbExhibit(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbRelative")]
+        public static extern int GbRelative(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbName")]
+        public static extern int GbName(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbEvent")]
+        public static extern int GbEvent(int First, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbIndiv")]
+        public static extern int GbIndiv(int RecNo, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbClose")]
+        public static extern int GbClose(StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbOpen")]
+        public static extern int GbOpen(string FileName, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbInit")]
+        public static extern int GbInit(int d_t, int b_size, StringBuilder Dest, StringBuilder aMessage);
+
+
+        [DllImport("Gbfunc.dll", EntryPoint="GbClean")]
+        public static extern int GbClean(StringBuilder aMessage);
+
+
+        internal static unsafe int showstatus(string func, int res, sbyte* b, sbyte* m)
+        {
+            string str1 = null;
+            string str2 = null;
+            str1 = new string(b);
+            str2 = new string(m);
+            System.Console.WriteLine((string.Concat((func + ": Res: "), res.ToString()) + " buf ") + str1 + " msg " + str2);
+            return 0;
+        }
+
+
+        internal static ArrayList FamilyTags()
+        {
+            ArrayList tags = null;
+            if (tags == null)
+            {
+                tags = new ArrayList();
+                tags.Add("MARR");
+                tags.Add("DIV");
+                tags.Add("NCHI");
+                tags.Add("ENGA");
+                tags.Add("MARB");
+                tags.Add("MARC");
+                tags.Add("MARL");
+                tags.Add("MARS");
+                tags.Add("DIVF");
+                tags.Add("ANUL");
+            }
+            ArrayList result = tags;
+            return result;
+        }
+
+
+        internal static int ConvertOne(string infile, string outfile, int startAt, int maxcount, TextWriter logWriter, string infileOrg)
+        {
+            GbConvert.Indiv indiv = null;
+            GEDCOM.FamilyTracker aFamilyTracker = null;
+            int mCount;
+            GbConvert.GenBridge mBridge = null;
+            GEDCOM.Document aDoc = null;
+            Hashtable indivs = null;
+            ArrayList individuals = null;
+            ArrayList familyTags = null;
+            aFamilyTracker = new GEDCOM.FamilyTracker();
+            mBridge = new GbConvert.GenBridge(infile);
+            if ((mBridge.Format == "FDB"))
+            {
+                System.Console.WriteLine("WARN: Converter skipping FDB file {0}", infileOrg);
+                if ((logWriter != null))
+                {
+                    logWriter.WriteLine("Converter skipping FDB file {0}", infileOrg);
+                    logWriter.Flush();
+                }
+                return 0;
+            }
+            if ((logWriter != null))
+            {
+                logWriter.WriteLine("Converting {0} -> {1}", infileOrg, outfile);
+                logWriter.WriteLine("Successfully opened file {0}, format detected {1}", infileOrg, mBridge.Format);
+                logWriter.Flush();
+            }
+            indiv = mBridge.GetIndiv(startAt);
+            individuals = new System.Collections.ArrayList();
+            indivs = new System.Collections.Hashtable();
+            mCount = 0;
+            aDoc = new GEDCOM.Document();
+            aDoc.Add(GEDCOM.Utils.Header("ZALLEDOR", "ANSI", mBridge.Format));
+            familyTags = FamilyTags();
+            while ((indiv != null) && ((maxcount == 0) || (mCount < maxcount)))
+            {
+                individuals.Add(indiv);
+                indivs[indiv.m_ID] = indiv;
+                if ((mBridge.Format != "TMG"))
+                {
+                    foreach (GbConvert.Relative aFather in indiv.Fathers)
+                    {
+                        aFamilyTracker.SetFather(indiv.m_ID, aFather.m_ID, aFather.Pedigree);
+                    }
+                    foreach (GbConvert.Relative aMother in indiv.Mothers)
+                    {
+                        aFamilyTracker.SetMother(indiv.m_ID, aMother.m_ID, aMother.Pedigree);
+                    }
+                }
+                else
+                {
+                    if ((!GEDCOM.Utils.IsEmptyField(indiv.m_FatherID)))
+                    {
+                        aFamilyTracker.SetFather(indiv.m_ID, indiv.m_FatherID, null);
+                    }
+                    if ((!GEDCOM.Utils.IsEmptyField(indiv.m_MotherID)))
+                    {
+                        aFamilyTracker.SetMother(indiv.m_ID, indiv.m_MotherID, null);
+                    }
+                }
+                foreach (GbConvert.Event marriage in indiv.EventsOfGEDCOMTag("MARR"))
+                {
+                    aFamilyTracker.FindAdd(marriage.m_FirstPrincipal, marriage.m_Principal2, marriage);
+                }
+                foreach (GbConvert.Event divorce in indiv.EventsOfGEDCOMTag("DIV"))
+                {
+                    aFamilyTracker.FindAdd(divorce.m_FirstPrincipal, divorce.m_Principal2, divorce);
+                }
+                indiv = mBridge.NextIndiv();
+                mCount = 1 + mCount;
+                if ((outfile != "-f") && ((mCount % 50) == 0))
+                {
+                    System.Console.WriteLine("LOADED:{0}", mCount.ToString());
+                }
+            }
+            if ((logWriter != null))
+            {
+                logWriter.WriteLine("  Total individuals loaded: {0}", mCount.ToString());
+                logWriter.Flush();
+            }
+            if ((outfile != "-f"))
+            {
+                System.Console.WriteLine("LOADED:{0}", mCount.ToString());
+            }
+            aFamilyTracker.CheckAll();
+            if ((outfile != "-dump"))
+            {
+                foreach (GbConvert.Indiv person in individuals)
+                {
+                    ArrayList familyEvents = new System.Collections.ArrayList();
+                    foreach (GbConvert.Event anEvent in person.Events)
+                    {
+                        if ((anEvent.m_FirstPrincipal != null) && (anEvent.m_FirstPrincipal != "0") && (anEvent.m_Principal2 != null) && (anEvent.m_Principal2 != "0"))
+                        {
+                            GEDCOM.Family eventFamily = aFamilyTracker.Find(anEvent.m_FirstPrincipal, anEvent.m_Principal2);
+                            if ((eventFamily != null))
+                            {
+                                eventFamily.AddEvent(anEvent);
+                                familyEvents.Add(anEvent);
+                            }
+                        }
+                    }
+                    foreach (GbConvert.Event movedEvent in familyEvents)
+                    {
+                        person.RemoveEvent(movedEvent);
+                    }
+                }
+            }
+            else
+            {
+                foreach (GbConvert.Indiv person in individuals)
+                {
+                    person.Dump();
+                }
+                return 0;
+            }
+            if ((outfile == "-f"))
+            {
+                foreach (GEDCOM.Family aFamily in aFamilyTracker.AllFamilies())
+                {
+                    GbConvert.Indiv principal = null;
+                    GbConvert.Indiv principal1 = null;
+                    if ((aFamily.Father != null) && (aFamily.Father != ""))
+                    {
+                        principal = ((Indiv)(indivs[aFamily.Father]));
+                    }
+                    if ((aFamily.Mother != null) && (aFamily.Mother != ""))
+                    {
+                        principal1 = ((Indiv)(indivs[aFamily.Mother]));
+                    }
+                    if ((principal != null))
+                    {
+                        System.Console.Write(principal.FullName);
+                    }
+                    System.Console.Write("|");
+                    if ((principal1 != null))
+                    {
+                        System.Console.Write(principal1.FullName);
+                    }
+                    System.Console.WriteLine();
+                }
+                return 0;
+            }
+            mCount = 0;
+            foreach (GbConvert.Indiv person in individuals)
+            {
+                GEDCOM.Line anIndiv = person.ToGEDCOM();
+                aDoc.Add(anIndiv);
+                ArrayList fatherFamilies = aFamilyTracker.ByFather(person.m_ID);
+                if ((fatherFamilies != null))
+                {
+                    foreach (GEDCOM.Family fatherFamily in fatherFamilies)
+                    {
+                        anIndiv.Add(new GEDCOM.Line("FAMS", (("@F" + fatherFamily.ID) + "@")));
+                    }
+                }
+                if ((aFamilyTracker.ByMother(person.m_ID) != null))
+                {
+                    foreach (GEDCOM.Family motherFamily in aFamilyTracker.ByMother(person.m_ID))
+                    {
+                        if ((fatherFamilies == null) || (!fatherFamilies.Contains(motherFamily)))
+                        {
+                            anIndiv.Add(new GEDCOM.Line("FAMS", (("@F" + motherFamily.ID) + "@")));
+                        }
+                    }
+                }
+                ArrayList childFamilies = aFamilyTracker.FamiliesForChild(person.m_ID);
+                if ((childFamilies != null))
+                {
+                    foreach (GEDCOM.FamilyChild aChild in childFamilies)
+                    {
+                        GEDCOM.Line line = new GEDCOM.Line("FAMC", (("@F" + aChild.Family.ID) + "@"));
+                        if ((!GEDCOM.Utils.IsEmptyField(aChild.Pedigree)))
+                        {
+                            line.Add(new GEDCOM.Line("PEDI", aChild.Pedigree));
+                        }
+                        anIndiv.Add(line);
+                    }
+                }
+                mCount = 1 + mCount;
+                if (((mCount % 50) == 0))
+                {
+                    System.Console.WriteLine("PROCESSED:{0}", mCount.ToString());
+                }
+            }
+            System.Console.WriteLine("INFO: Converting to GEDCOM");
+            ArrayList families = aFamilyTracker.AllFamilies();
+            if ((logWriter != null))
+            {
+                logWriter.WriteLine("  Total families detected: {0}", families.Count);
+                logWriter.Flush();
+            }
+            foreach (GEDCOM.Family TheFamily in families)
+            {
+                GbConvert.Indiv father;
+                GbConvert.Indiv mother;
+                if ((!GEDCOM.Utils.IsEmptyField(TheFamily.Father) && indivs.ContainsKey(TheFamily.Father)))
+                {
+                    father = ((Indiv)(indivs[TheFamily.Father]));
+                }
+                else
+                {
+                    father = null;
+                }
+                if ((!GEDCOM.Utils.IsEmptyField(TheFamily.Mother) && indivs.ContainsKey(TheFamily.Mother)))
+                {
+                    mother = ((Indiv)(indivs[TheFamily.Mother]));
+                }
+                else
+                {
+                    mother = null;
+                }
+                if (((father != null) && (father.m_Sex == "F")) || ((mother != null) && (mother.m_Sex == "M")))
+                {
+                    GEDCOM.Line familyLine = TheFamily.ToGEDCOM();
+                    TheFamily.SwapParents();
+                    familyLine = TheFamily.ToGEDCOM();
+                }
+                aDoc.Add(TheFamily.ToGEDCOM());
+            }
+            foreach (GbConvert.Source source in mBridge.Sources)
+            {
+                aDoc.Add(source.ToGEDCOM());
+            }
+            foreach (GbConvert.Repository repository in mBridge.Repositories)
+            {
+                aDoc.Add(repository.ToGEDCOM());
+            }
+            aDoc.Add(new GEDCOM.Line("TRLR"));
+            System.Console.WriteLine(("INFO: Writing " + outfile));
+            System.IO.File.WriteAllText(outfile, aDoc.Export());
+            mBridge.Close();
+            return 0;
+        }
+
+
+        internal static int datetest(string file)
+        {
+            string line1, ret;
+            System.IO.StreamReader reader = null;
+            line1 = null;
+            ret = null;
+            reader = new System.IO.StreamReader(file);
+            for (; ; )
+            {
+                line1 = reader.ReadLine();
+                if ((line1 == null))
+                {
+                    break;
+                }
+                ret = GEDCOM.Utils.ParseDateSpec(line1);
+                System.Console.WriteLine(line1 + " --- " + ret);
+            }
+            return 0;
+        }
+
+
+        internal static int dumpmain(string[] args)
+        {
+            string ifile = null;
+            int index;
+            int count;
+            string ofile = null;
+            if ((args.Length < 2))
+            {
+                System.Console.WriteLine("Usage: demo <input file> <output file> [<start record number> [<number of records to process>]]");
+                return -1;
+            }
+            ifile = args[0];
+            ofile = args[1];
+            index = 1;
+            count = 0;
+            if ((args.Length > 2))
+            {
+                index = System.Convert.ToInt32(args[2]);
+            }
+            if ((args.Length > 3))
+            {
+                count = System.Convert.ToInt32(args[3]);
+            }
+            if (((args.Length > 1) && (args[0] == "-d")))
+            {
+                return datetest(args[1]);
+            }
+            try
+            {
+                return ConvertOne(ifile, ofile, index, count, null, ifile);
+            }
+            catch (Exception ex)
+            {
+                System.Console.WriteLine(ex.Message);
+            }
+            return 1;
+        }
+
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal static bool IsWild(string inpath)
+        {
+            string name;
+            name = System.IO.Path.GetFileName(inpath);
+            return (name.Contains("*"));
+        }
+
+
+        internal static void EnumerateWild(string inpath, ArrayList infiles)
+        {
+            string path2;
+            int i;
+            System.IO.FileInfo info;
+            System.IO.FileInfo[] infos1;
+            string name = null;
+            path2 = null;
+            System.IO.FileInfo[] list;
+            System.IO.DirectoryInfo dir = null;
+            list = null;
+            infos1 = null;
+            info = null;
+            name = System.IO.Path.GetFileName(inpath);
+            path2 = System.IO.Path.GetDirectoryName(inpath);
+            if ((((path2 == null) || (path2 == ""))))
+            {
+                path2 = System.IO.Directory.GetCurrentDirectory();
+            }
+            System.Console.WriteLine("filename {0} directory {1}", name, path2);
+            dir = new System.IO.DirectoryInfo(path2);
+            list = dir.GetFiles(name);
+            infos1 = list;
+            i = 0;
+            while ((i < infos1.Length))
+            {
+                info = infos1[i];
+                System.Console.WriteLine(("Adding " + info.FullName));
+                infiles.Add(info.FullName);
+                i = 1 + i;
+            }
+        }
+
+
+        internal static string GetTempFolder()
+        {
+            int i;
+            System.IO.DirectoryInfo dir;
+            string file = null;
+            dir = null;
+            file = System.IO.Path.GetTempFileName();
+            dir = null;
+            i = 0;
+            while (((i < 1000) & (dir == null)))
+            {
+                try
+                {
+                    int suffix;
+                    dir = System.IO.Directory.CreateDirectory((file + i.ToString()));
+                    if ((dir != null))
+                    {
+                        suffix = i;
+                        return (file + suffix.ToString());
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                i = 1 + i;
+            }
+            System.Console.WriteLine("GetTempFolder: Unable to create temp folder, temp file {0}", file);
+            return null;
+        }
+
+
+        internal static string FindMainFile(string tempFolder, string infile)
+        {
+            int i2;
+            System.IO.FileInfo file;
+            System.IO.FileInfo[] infos1;
+            string name = null;
+            System.IO.DirectoryInfo dir = null;
+            System.IO.FileInfo[] list;
+            infos1 = null;
+            list = null;
+            file = null;
+            name = System.IO.Path.GetFileNameWithoutExtension(infile);
+            dir = new System.IO.DirectoryInfo(tempFolder);
+            list = dir.GetFiles("*.*");
+            infos1 = list;
+            i2 = 0;
+            while ((i2 < infos1.Length))
+            {
+                file = infos1[i2];
+                if ((GbConvert.ApiObject.FormatForExtension(System.IO.Path.GetExtension(file.FullName)) > 0))
+                {
+                    System.Console.WriteLine("Main file for {0} is {1}", infile, file.FullName);
+                    return file.FullName;
+                }
+                i2 = 1 + i2;
+            }
+            System.Console.WriteLine("FindMainFile: Unable to find main file at {0} input file {1}", tempFolder, infile);
+            return null;
+        }
+
+
+        internal static string ExtractZipFile(string infile)
+        {
+            string empty;
+            Ionic.Zip.ZipFile z = null;
+            empty = null;
+            z = Ionic.Zip.ZipFile.Read(infile);
+            try
+            {
+                empty = GetTempFolder();
+                z.ExtractAll(empty);
+                return FindMainFile(empty, infile);
+            }
+            catch (Exception ex)
+            {
+                System.Console.WriteLine("ExtractZipFile: Unable to extract {0} : {1}", infile, ex.Message);
+            }
+            return null;
+        }
+
+
+        internal static string HandleZipFile(string infile, TextWriter logWriter)
+        {
+            string result;
+            if ((GbConvert.ApiObject.IsZip(infile)))
+            {
+                if ((logWriter != null))
+                {
+                    logWriter.WriteLine("ZIP file detected {0}", infile);
+                    logWriter.Flush();
+                }
+                result = ExtractZipFile(infile);
+            }
+            else
+            {
+                result = infile;
+            }
+            return result;
+        }
+
+
+        internal static string LogFilePath()
+        {
+            string path1 = null;
+            path1 = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            string logPath;
+            logPath = ((((System.IO.Path.GetDirectoryName(path1) + System.IO.Path.DirectorySeparatorChar) + System.IO.Path.GetFileNameWithoutExtension(path1)) + ".LOG"));
+            return logPath;
+        }
+
+
+        internal static int Main(string[] args)
+        {
+            return main(args);
+        }
+
+
+        internal static int main(string[] args)
+        {
+            TextWriter logWriter;
+            int ret;
+            string afile, file;
+            ret = 0;
+            logWriter = null;
+            file = null;
+            int nfiles;
+            System.Collections.ArrayList infiles = null;
+            bool logIt;
+            string outfile;
+            afile = null;
+            outfile = null;
+            ApiObject.ApiInit();
+            logWriter = null;
+            logIt = false;
+            if ((args.Length < 1))
+            {
+                System.Console.WriteLine("Usage: demo <input file> [-log]");
+                ret = -1;
+            }
+            else
+            {
+                file = args[0];
+                int total;
+                System.DateTime timeNow;
+                if ((args.Length > 1))
+                {
+                    bool cond1 = args[1] == "-log";
+                    if (cond1)
+                    {
+                        logIt = true;
+                    }
+                    else if ((args[1] == "-dump"))
+                    {
+                        return dumpmain(args);
+                    }
+                }
+                infiles = new System.Collections.ArrayList();
+                try
+                {
+                    if ((IsWild(file)))
+                    {
+                        EnumerateWild(file, infiles);
+                    }
+                    else
+                    {
+                        infiles.Add(file);
+                    }
+                    if ((logIt))
+                    {
+                        logWriter = new System.IO.StreamWriter(LogFilePath(), true);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    System.Console.WriteLine("Fatal error occured: {0}", ex.Message);
+                    return -1;
+                }
+                if ((logWriter != null))
+                {
+                    logWriter.WriteLine("");
+                    timeNow = System.DateTime.Now;
+                    logWriter.WriteLine("** Starting conversion at {0} **", timeNow);
+                    logWriter.Flush();
+                }
+                nfiles = 0;
+                ret = 0;
+                total = infiles.Count;
+                foreach (string listedFile in infiles)
+                {
+                    afile = listedFile;
+                    System.Console.WriteLine("Processing {0} ...", afile);
+                    afile = System.IO.Path.GetFullPath(afile);
+                    outfile = ApiObject.OutfileForPath(afile);
+                    file = HandleZipFile(afile, logWriter);
+                    if ((file != null))
+                    {
+                        try
+                        {
+                            ConvertOne(file, outfile, 1, 0, logWriter, afile);
+                        }
+                        catch (Exception ex1)
+                        {
+                            nfiles = 1 + nfiles;
+                            ret = -2;
+                            if ((logWriter != null))
+                            {
+                                logWriter.WriteLine("Conversion for {0} failed: {1}", afile, ex1.Message);
+                                logWriter.Flush();
+                            }
+                        }
+                    }
+                    else
+                    {
+                        nfiles = 1 + nfiles;
+                        ret = -3;
+                        if ((logWriter != null))
+                        {
+                            logWriter.WriteLine("Unable to extract ZIP file {0}", afile);
+                            logWriter.Flush();
+                        }
+                    }
+                }
+                if ((logWriter != null))
+                {
+                    logWriter.Close();
+                }
+                if ((!(nfiles == 0)))
+                {
+                    if ((total != 1))
+                    {
+                        ret = -4;
+                    }
+                }
+            }
+            return ret;
+        }
+    }
+}
