@@ -206,6 +206,31 @@ namespace GEDCOM
 			return result;
 		}	
 
+		// Order by the date of the first marriage: dated families first, then by ID
+		public int CompareTo(object obj)
+		{
+			Family other = (Family) obj;
+			ValueType date = null;
+			ValueType otherDate = null;
+
+			if (this.Marriage != null) {
+				date = this.Marriage.Date;
+			}
+			if (other.Marriage != null) {
+				otherDate = other.Marriage.Date;
+			}
+			if (date != null && otherDate != null && !date.Equals(otherDate)) {
+				return ((DateTime) date).CompareTo(otherDate);
+			}
+			if (date != null && otherDate == null) {
+				return -1;
+			}
+			if (date == null && otherDate != null) {
+				return 1;
+			}
+			return this.ID.CompareTo(other.ID);
+		}
+
 		// Make father become mother and mother become father
 		public void SwapParents()
 		{

@@ -113,6 +113,28 @@ namespace GEDCOM
 			return months[month];
 		}
 
+		// Date in the form dd MON yyyy (18 DEC 2026), as ParseDate writes it
+		public static string FormatDate(DateTime date) {
+			return date.Day + " " + MonthName(date.Month) + " " + date.Year;
+		}
+
+		// Parse date yyyy/mm/dd into a DateTime, a month or day of 00 taken as 1; null if it is no valid date
+		public static ValueType ParseDateToDateTime(string date) {
+			string[] parts = null;
+			int y, m, d;
+
+			parts = date.Split('/');
+			try {
+				y = Convert.ToInt32(parts[0]);
+				m = Math.Max(1, Convert.ToInt32(parts[1]));
+				d = Math.Max(1, Convert.ToInt32(parts[2]));
+				return new DateTime(y, m, d);
+			}
+			catch {
+				return null;
+			}
+		}
+
 		public static string[] SplitLines(string longline) {
 			string newlineWindows = null, newlineUnix = null;
 			string[] newlines = null;

@@ -3,6 +3,7 @@ namespace GbConvert
 	using System;
 	using System.Text;
 	using System.Collections;
+	using GEDCOM;
 
 	// Interface definition for GenBridge.dll (Genealogy Bridge)
 	public class GenBridge: ApiObject

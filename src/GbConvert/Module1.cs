@@ -601,7 +601,7 @@ namespace GbConvert
                     {
                         logIt = true;
                     }
-                    else if ((args[1] == "-dump"))
+                    else if ((args[1] == "-dump") || (args[1] == "-f") || (args[0] == "-d"))
                     {
                         return dumpmain(args);
                     }
