@@ -15,12 +15,8 @@ namespace GbConvert.Tests
         [Fact]
         public void ConvertWritesGedcomBesideTheFile()
         {
-            string folder = StandIn.Folder();
-            string paf = StandIn.Write(folder, "family.paf", StandIn.Family);
+            string ged = StandIn.Convert("family.paf", StandIn.Family);
 
-            Assert.Equal(0, StandIn.Main(out _, paf));
-
-            string ged = File.ReadAllText(Path.Combine(folder, "family.ged"));
             Assert.StartsWith("0 HEAD\n1 GEDC\n2 VERS 5.5\n", ged);
             Assert.Contains("0 @I1@ INDI \n1 NAME John /Smith/\n2 GIVN John\n2 SURN Smith\n1 SEX M\n", ged);
             Assert.Contains("1 BIRT \n2 DATE 4 MAR 1905\n2 PLAC Springfield, Ohio\n2 SOUR @SOURCE1@\n3 PAGE Page 12\n", ged);
@@ -146,15 +142,11 @@ namespace GbConvert.Tests
         [Fact]
         public void TmgTakesTheParentsFromTheFatherAndMotherFields()
         {
-            string folder = StandIn.Folder();
-            string tmg = StandIn.Write(folder, "tree.tmg",
+            string ged = StandIn.Convert("tree.tmg",
                 StandIn.Indiv("1", "M"), StandIn.Name("John", "Smith"),
                 StandIn.Indiv("2", "F"), StandIn.Name("Mary", "Jones"),
                 StandIn.Indiv("3", "F", "1", "2"), StandIn.Name("Jane", "Smith"));
 
-            Assert.Equal(0, StandIn.Main(out _, tmg));
-
-            string ged = File.ReadAllText(Path.Combine(folder, "tree.ged"));
             Match fam = Regex.Match(ged, @"0 @(F\d+)@ FAM\n1 HUSB @I1@\n1 WIFE @I2@\n1 CHIL @I3@\n");
             Assert.True(fam.Success);
             Assert.Contains("2 SURN Smith\n1 SEX F\n1 FAMC @" + fam.Groups[1].Value + "@\n0 ", ged);
@@ -175,15 +167,11 @@ namespace GbConvert.Tests
         [Fact]
         public void FtmSplitsAnEventNoteAtTheTilde()
         {
-            string folder = StandIn.Folder();
-            string ftm = StandIn.Write(folder, "tree.ftm",
+            string ged = StandIn.Convert("tree.ftm",
                 StandIn.Indiv("1", "M"), StandIn.Name("John", "Smith"),
                 StandIn.Event("Birth", "1", "0", "1905/03/04", "Born at home~Midwife present"));
 
-            Assert.Equal(0, StandIn.Main(out _, ftm));
-
-            Assert.Contains("1 BIRT \n2 NOTE Born at home\n2 NOTE Midwife present\n2 DATE 4 MAR 1905\n",
-                File.ReadAllText(Path.Combine(folder, "tree.ged")));
+            Assert.Contains("1 BIRT \n2 NOTE Born at home\n2 NOTE Midwife present\n2 DATE 4 MAR 1905\n", ged);
         }
     }
 }

@@ -25,6 +25,14 @@ namespace GbConvert.Tests
             return path;
         }
 
+        // Converts a stand-in file as `GbConvert file` does and returns the .ged written beside it
+        public static string Convert(string name, params string[] lines)
+        {
+            string folder = Folder();
+            Assert.Equal(0, Main(out _, Write(folder, name, lines)));
+            return File.ReadAllText(Path.Combine(folder, Path.GetFileNameWithoutExtension(name) + ".ged"));
+        }
+
         public static int Main(out string output, params string[] args)
         {
             TextWriter old = Console.Out;
