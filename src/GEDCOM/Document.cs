@@ -49,7 +49,7 @@ namespace GEDCOM {
         if( tag == "ANUL" || tag == "CENS" || tag == "DIV" || tag == "DIVF" || 
           tag == "ENGA" || tag == "MARR" || tag == "MARB" || tag == "MARC" || 
           tag == "MARL" || tag == "MARS" || tag == "BIRT" || tag == "CHR" || 
-          tag == "DEAT" || tag == "BURI" ||tag =="crem" || tag == "ADOP" || 
+          tag == "DEAT" || tag == "BURI" ||tag == "CREM" || tag == "ADOP" || 
           tag == "BAPM" || tag == "BARM" || tag == "BASM" || tag == "BLES" || 
           tag == "CHRA" || tag == "CONF" || tag == "FCOM" || tag == "ORDN" || 
           tag == "NATU" || tag == "EMIG" || tag == "IMMI" || tag == "CENS" || 

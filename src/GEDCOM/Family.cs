@@ -190,7 +190,7 @@ namespace GEDCOM
 				result.Add(@event.ToGEDCOM());
 
 				//  Add DIV after a marriage that indicates divorce if there is no divorce record
-				if (@event.GEDCOMTag() == "MARR" && @event.m_MarriageStatus.ToLower().Contains("divorce")) {
+				if (@event.GEDCOMTag() == "MARR" && @event.m_MarriageStatus != null && @event.m_MarriageStatus.ToLower().Contains("divorce")) {
 					bDivorce = true;
 				}
 				if (@event.GEDCOMTag() == "DIV") {

@@ -93,7 +93,7 @@ namespace GEDCOM {
           // Leading digits stay as data and the rest becomes a NOTE child: "3 per census" gives
           // data 3 and a NOTE "per census". If the text has no leading digits, all of it moves
           // into a NOTE and the data becomes empty.
-          pattern = @"\s*([0-9]+)\s*(.*)";
+          pattern = @"^\s*([0-9]+)\s*(.*)";
           reg = new System.Text.RegularExpressions.Regex(pattern);
           match = reg.Match(m_Data);
           if (match != null && match.Success)
@@ -117,10 +117,10 @@ namespace GEDCOM {
         else if (Document.IsY(m_Tag)) 
         {
           string pattern = null;
-          pattern = @"\^s*([Y])\s*(.*)";
+          pattern = @"^\s*([Y])\b\s*(.*)";
           reg = new System.Text.RegularExpressions.Regex(pattern);
-          // If the pattern matches, its captured letter stays as data and the rest becomes a NOTE.
-          // Otherwise the whole text moves into a NOTE and the data is cleared.
+          // If the text starts with the word Y, that letter stays as data and the rest becomes a
+          // NOTE. Otherwise the whole text moves into a NOTE and the data is cleared.
           match = reg.Match(m_Data);
           if (match != null && match.Success)
           {

@@ -157,14 +157,14 @@ namespace GbConvert
 			extension = System.IO.Path.GetExtension(inpath);
 			directory = System.IO.Path.GetDirectoryName(inpath);
 			// For dir\tree.ftw the result is dir\tree.ged. For dir\proj, which has no extension,
-			// the result is dir.ged, written beside the input path rather than inside it.
+			// the result is dir\proj.ged, written beside the input path rather than inside it.
 			if (extension == null || extension == "")
 			{
-				outfile = directory + ".ged";
+				outfile = System.IO.Path.TrimEndingDirectorySeparator(inpath) + ".ged";
 			}
 			else
 			{
-				outfile = directory + System.IO.Path.DirectorySeparatorChar + filename + ".ged";
+				outfile = System.IO.Path.Combine(directory, filename + ".ged");
 			}
 			return outfile;
 		}

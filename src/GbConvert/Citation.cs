@@ -457,7 +457,7 @@ namespace GbConvert
 				if (lines.Length > 0)
 					first = lines[0];
 				if (lines.Length > 1)
-					for (i = 1; i < lines.Length; i++) rest += lines[i];
+					for (i = 1; i < lines.Length; i++) rest = (rest == null) ? lines[i] : rest + "\n" + lines[i];
 
 				gObj = null;
 				if (m_Source.IsSingleLine())

@@ -139,11 +139,12 @@ namespace GbConvert
 
             catch
             {
-                // Ignore
+                // a record with fewer fields than expected
+                m_Invalid = 1;
             }
 
             // FTM needs special case for separating out NOTES from FTM place_value
-            if (bridge.Format == "FTM")
+            if (bridge.Format == "FTM" && m_Note != null)
             {
                 NihRex = new Regex(@"^(.*)~(.*)");  // Unpack the FTM note from the PLACE_NOTE
                 NihMatch = NihRex.Match(m_Note);    // General single-shot match
@@ -160,7 +161,7 @@ namespace GbConvert
                     i = 1;
                     while (i < lines.Length)
                     {
-                        sb.Append(lines[i]);
+                        sb.Append("\n" + lines[i]);
                         i = i + 1;
                     }
 
@@ -168,7 +169,7 @@ namespace GbConvert
                 }
             }
 
-            if (bridge.Format == "FDB")
+            if (bridge.Format == "FDB" && m_Note != null)
             {
                 lines = ParseList(m_Note);
                 if (lines.Length == 2)
@@ -641,7 +642,7 @@ namespace GbConvert
                 l.Add(new Line("NOTE", m_FTMNote));
             }
 
-            if ((m_Date != null) && (m_Date != "") && (m_Date != "0000/00/00"))
+            if ((m_Date != null) && (m_Date != "") && (m_Date.Trim() != "0000/00/00"))
             {
                 gedt = Utils.ParseDateSpec(m_Date);
                 if (gedt == null)
@@ -763,8 +764,8 @@ namespace GbConvert
                             }
                         }
 
-                        m_TagList.Add(key);
                         m_TagHash.Add(key, val);
+                        m_TagList.Add(key);
                     }
                 }
 

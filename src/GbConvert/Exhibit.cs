@@ -63,27 +63,27 @@ namespace GbConvert
 
             obje = new GEDCOM.Line("OBJE");
 
-            if (m_Name != "")
+            if (!String.IsNullOrEmpty(m_Name))
             {
                 obje.Add(new GEDCOM.Line("TITL", m_Name));
             }
 
             file = m_ImageFile;
-            if (file == "")
+            if (String.IsNullOrEmpty(file))
                 file = m_TextFile;
-            if (file == "")
+            if (String.IsNullOrEmpty(file))
                 file = m_AudioFile;
-            if (file == "")
+            if (String.IsNullOrEmpty(file))
                 file = m_VideoFile;
 
-            if (file != "")
+            if (!String.IsNullOrEmpty(file))
             {
                 if (this.m_Bridge.Format == "FTW" && file.StartsWith("!"))
                     file = file.Substring(1);
                 obje.Add(new GEDCOM.Line("FILE", file));
             }
 
-            if (m_Description != "")
+            if (!String.IsNullOrEmpty(m_Description))
             {
                 obje.Add(new GEDCOM.Line("NOTE", m_Description));
             }

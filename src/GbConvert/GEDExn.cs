@@ -13,6 +13,6 @@ namespace GbConvert
         // A constructor is needed for serialization when an
         // exception propagates from a remoting server to the client.
         protected GEDExn(System.Runtime.Serialization.SerializationInfo info,
-            System.Runtime.Serialization.StreamingContext context) { }
+            System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
     }
 }

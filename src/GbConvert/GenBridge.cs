@@ -132,7 +132,7 @@ namespace GbConvert
 					return null;
 				}
 			}
-			if (m_TotalIndivs > 0 && m_IndivCount >= m_TotalIndivs ) {
+			if (m_TotalIndivs >= 0 && m_IndivCount >= m_TotalIndivs ) {
 				return null;
 			}
 

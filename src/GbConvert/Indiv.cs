@@ -284,7 +284,7 @@ public Line ToGEDCOM()
 			listT = EventsOfGEDCOMTag("__TITLE");
 			if ((listT != null) && (listT.Count > 0))
 			{
-				result.Add( new Line("TITLE", ((Event)listT[0]).m_Note) );
+				result.Add( new Line("TITL", ((Event)listT[0]).m_Note) );
 			}
 		}
 

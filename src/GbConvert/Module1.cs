@@ -121,228 +121,234 @@ namespace GbConvert
             ArrayList familyTags = null;
             aFamilyTracker = new GEDCOM.FamilyTracker();
             mBridge = new GbConvert.GenBridge(infile);
-            if ((mBridge.Format == "FDB"))
+            try
             {
-                System.Console.WriteLine("WARN: Converter skipping FDB file {0}", infileOrg);
+                if ((mBridge.Format == "FDB"))
+                {
+                    System.Console.WriteLine("WARN: Converter skipping FDB file {0}", infileOrg);
+                    if ((logWriter != null))
+                    {
+                        logWriter.WriteLine("Converter skipping FDB file {0}", infileOrg);
+                        logWriter.Flush();
+                    }
+                    return 0;
+                }
                 if ((logWriter != null))
                 {
-                    logWriter.WriteLine("Converter skipping FDB file {0}", infileOrg);
+                    logWriter.WriteLine("Converting {0} -> {1}", infileOrg, outfile);
+                    logWriter.WriteLine("Successfully opened file {0}, format detected {1}", infileOrg, mBridge.Format);
                     logWriter.Flush();
                 }
-                return 0;
-            }
-            if ((logWriter != null))
-            {
-                logWriter.WriteLine("Converting {0} -> {1}", infileOrg, outfile);
-                logWriter.WriteLine("Successfully opened file {0}, format detected {1}", infileOrg, mBridge.Format);
-                logWriter.Flush();
-            }
-            indiv = mBridge.GetIndiv(startAt);
-            individuals = new System.Collections.ArrayList();
-            indivs = new System.Collections.Hashtable();
-            mCount = 0;
-            aDoc = new GEDCOM.Document();
-            aDoc.Add(GEDCOM.Utils.Header("ZALLEDOR", "ANSI", mBridge.Format));
-            familyTags = FamilyTags();
-            while ((indiv != null) && ((maxcount == 0) || (mCount < maxcount)))
-            {
-                individuals.Add(indiv);
-                indivs[indiv.m_ID] = indiv;
-                if ((mBridge.Format != "TMG"))
+                indiv = mBridge.GetIndiv(startAt);
+                individuals = new System.Collections.ArrayList();
+                indivs = new System.Collections.Hashtable();
+                mCount = 0;
+                aDoc = new GEDCOM.Document();
+                aDoc.Add(GEDCOM.Utils.Header("ZALLEDOR", "ANSI", mBridge.Format));
+                familyTags = FamilyTags();
+                while ((indiv != null) && ((maxcount == 0) || (mCount < maxcount)))
                 {
-                    foreach (GbConvert.Relative aFather in indiv.Fathers)
+                    individuals.Add(indiv);
+                    indivs[indiv.m_ID] = indiv;
+                    if ((mBridge.Format != "TMG"))
                     {
-                        aFamilyTracker.SetFather(indiv.m_ID, aFather.m_ID, aFather.Pedigree);
+                        foreach (GbConvert.Relative aFather in indiv.Fathers)
+                        {
+                            aFamilyTracker.SetFather(indiv.m_ID, aFather.m_ID, aFather.Pedigree);
+                        }
+                        foreach (GbConvert.Relative aMother in indiv.Mothers)
+                        {
+                            aFamilyTracker.SetMother(indiv.m_ID, aMother.m_ID, aMother.Pedigree);
+                        }
                     }
-                    foreach (GbConvert.Relative aMother in indiv.Mothers)
+                    else
                     {
-                        aFamilyTracker.SetMother(indiv.m_ID, aMother.m_ID, aMother.Pedigree);
+                        if ((!GEDCOM.Utils.IsEmptyField(indiv.m_FatherID)))
+                        {
+                            aFamilyTracker.SetFather(indiv.m_ID, indiv.m_FatherID, null);
+                        }
+                        if ((!GEDCOM.Utils.IsEmptyField(indiv.m_MotherID)))
+                        {
+                            aFamilyTracker.SetMother(indiv.m_ID, indiv.m_MotherID, null);
+                        }
+                    }
+                    foreach (GbConvert.Event marriage in indiv.EventsOfGEDCOMTag("MARR"))
+                    {
+                        aFamilyTracker.FindAdd(marriage.m_FirstPrincipal, marriage.m_Principal2, marriage);
+                    }
+                    foreach (GbConvert.Event divorce in indiv.EventsOfGEDCOMTag("DIV"))
+                    {
+                        aFamilyTracker.FindAdd(divorce.m_FirstPrincipal, divorce.m_Principal2, divorce);
+                    }
+                    indiv = mBridge.NextIndiv();
+                    mCount = 1 + mCount;
+                    if ((outfile != "-f") && ((mCount % 50) == 0))
+                    {
+                        System.Console.WriteLine("LOADED:{0}", mCount.ToString());
                     }
                 }
-                else
+                if ((logWriter != null))
                 {
-                    if ((!GEDCOM.Utils.IsEmptyField(indiv.m_FatherID)))
-                    {
-                        aFamilyTracker.SetFather(indiv.m_ID, indiv.m_FatherID, null);
-                    }
-                    if ((!GEDCOM.Utils.IsEmptyField(indiv.m_MotherID)))
-                    {
-                        aFamilyTracker.SetMother(indiv.m_ID, indiv.m_MotherID, null);
-                    }
+                    logWriter.WriteLine("  Total individuals loaded: {0}", mCount.ToString());
+                    logWriter.Flush();
                 }
-                foreach (GbConvert.Event marriage in indiv.EventsOfGEDCOMTag("MARR"))
-                {
-                    aFamilyTracker.FindAdd(marriage.m_FirstPrincipal, marriage.m_Principal2, marriage);
-                }
-                foreach (GbConvert.Event divorce in indiv.EventsOfGEDCOMTag("DIV"))
-                {
-                    aFamilyTracker.FindAdd(divorce.m_FirstPrincipal, divorce.m_Principal2, divorce);
-                }
-                indiv = mBridge.NextIndiv();
-                mCount = 1 + mCount;
-                if ((outfile != "-f") && ((mCount % 50) == 0))
+                if ((outfile != "-f"))
                 {
                     System.Console.WriteLine("LOADED:{0}", mCount.ToString());
                 }
-            }
-            if ((logWriter != null))
-            {
-                logWriter.WriteLine("  Total individuals loaded: {0}", mCount.ToString());
-                logWriter.Flush();
-            }
-            if ((outfile != "-f"))
-            {
-                System.Console.WriteLine("LOADED:{0}", mCount.ToString());
-            }
-            aFamilyTracker.CheckAll();
-            if ((outfile != "-dump"))
-            {
+                aFamilyTracker.CheckAll();
+                if ((outfile != "-dump"))
+                {
+                    foreach (GbConvert.Indiv person in individuals)
+                    {
+                        ArrayList familyEvents = new System.Collections.ArrayList();
+                        foreach (GbConvert.Event anEvent in person.Events)
+                        {
+                            if ((anEvent.m_FirstPrincipal != null) && (anEvent.m_FirstPrincipal != "0") && (anEvent.m_Principal2 != null) && (anEvent.m_Principal2 != "0"))
+                            {
+                                GEDCOM.Family eventFamily = aFamilyTracker.Find(anEvent.m_FirstPrincipal, anEvent.m_Principal2);
+                                if ((eventFamily != null))
+                                {
+                                    eventFamily.AddEvent(anEvent);
+                                    familyEvents.Add(anEvent);
+                                }
+                            }
+                        }
+                        foreach (GbConvert.Event movedEvent in familyEvents)
+                        {
+                            person.RemoveEvent(movedEvent);
+                        }
+                    }
+                }
+                else
+                {
+                    foreach (GbConvert.Indiv person in individuals)
+                    {
+                        person.Dump();
+                    }
+                    return 0;
+                }
+                if ((outfile == "-f"))
+                {
+                    foreach (GEDCOM.Family aFamily in aFamilyTracker.AllFamilies())
+                    {
+                        GbConvert.Indiv principal = null;
+                        GbConvert.Indiv principal1 = null;
+                        if ((aFamily.Father != null) && (aFamily.Father != ""))
+                        {
+                            principal = ((Indiv)(indivs[aFamily.Father]));
+                        }
+                        if ((aFamily.Mother != null) && (aFamily.Mother != ""))
+                        {
+                            principal1 = ((Indiv)(indivs[aFamily.Mother]));
+                        }
+                        if ((principal != null))
+                        {
+                            System.Console.Write(principal.FullName);
+                        }
+                        System.Console.Write("|");
+                        if ((principal1 != null))
+                        {
+                            System.Console.Write(principal1.FullName);
+                        }
+                        System.Console.WriteLine();
+                    }
+                    return 0;
+                }
+                mCount = 0;
                 foreach (GbConvert.Indiv person in individuals)
                 {
-                    ArrayList familyEvents = new System.Collections.ArrayList();
-                    foreach (GbConvert.Event anEvent in person.Events)
+                    GEDCOM.Line anIndiv = person.ToGEDCOM();
+                    aDoc.Add(anIndiv);
+                    ArrayList fatherFamilies = aFamilyTracker.ByFather(person.m_ID);
+                    if ((fatherFamilies != null))
                     {
-                        if ((anEvent.m_FirstPrincipal != null) && (anEvent.m_FirstPrincipal != "0") && (anEvent.m_Principal2 != null) && (anEvent.m_Principal2 != "0"))
+                        foreach (GEDCOM.Family fatherFamily in fatherFamilies)
                         {
-                            GEDCOM.Family eventFamily = aFamilyTracker.Find(anEvent.m_FirstPrincipal, anEvent.m_Principal2);
-                            if ((eventFamily != null))
+                            anIndiv.Add(new GEDCOM.Line("FAMS", (("@F" + fatherFamily.ID) + "@")));
+                        }
+                    }
+                    if ((aFamilyTracker.ByMother(person.m_ID) != null))
+                    {
+                        foreach (GEDCOM.Family motherFamily in aFamilyTracker.ByMother(person.m_ID))
+                        {
+                            if ((fatherFamilies == null) || (!fatherFamilies.Contains(motherFamily)))
                             {
-                                eventFamily.AddEvent(anEvent);
-                                familyEvents.Add(anEvent);
+                                anIndiv.Add(new GEDCOM.Line("FAMS", (("@F" + motherFamily.ID) + "@")));
                             }
                         }
                     }
-                    foreach (GbConvert.Event movedEvent in familyEvents)
+                    ArrayList childFamilies = aFamilyTracker.FamiliesForChild(person.m_ID);
+                    if ((childFamilies != null))
                     {
-                        person.RemoveEvent(movedEvent);
-                    }
-                }
-            }
-            else
-            {
-                foreach (GbConvert.Indiv person in individuals)
-                {
-                    person.Dump();
-                }
-                return 0;
-            }
-            if ((outfile == "-f"))
-            {
-                foreach (GEDCOM.Family aFamily in aFamilyTracker.AllFamilies())
-                {
-                    GbConvert.Indiv principal = null;
-                    GbConvert.Indiv principal1 = null;
-                    if ((aFamily.Father != null) && (aFamily.Father != ""))
-                    {
-                        principal = ((Indiv)(indivs[aFamily.Father]));
-                    }
-                    if ((aFamily.Mother != null) && (aFamily.Mother != ""))
-                    {
-                        principal1 = ((Indiv)(indivs[aFamily.Mother]));
-                    }
-                    if ((principal != null))
-                    {
-                        System.Console.Write(principal.FullName);
-                    }
-                    System.Console.Write("|");
-                    if ((principal1 != null))
-                    {
-                        System.Console.Write(principal1.FullName);
-                    }
-                    System.Console.WriteLine();
-                }
-                return 0;
-            }
-            mCount = 0;
-            foreach (GbConvert.Indiv person in individuals)
-            {
-                GEDCOM.Line anIndiv = person.ToGEDCOM();
-                aDoc.Add(anIndiv);
-                ArrayList fatherFamilies = aFamilyTracker.ByFather(person.m_ID);
-                if ((fatherFamilies != null))
-                {
-                    foreach (GEDCOM.Family fatherFamily in fatherFamilies)
-                    {
-                        anIndiv.Add(new GEDCOM.Line("FAMS", (("@F" + fatherFamily.ID) + "@")));
-                    }
-                }
-                if ((aFamilyTracker.ByMother(person.m_ID) != null))
-                {
-                    foreach (GEDCOM.Family motherFamily in aFamilyTracker.ByMother(person.m_ID))
-                    {
-                        if ((fatherFamilies == null) || (!fatherFamilies.Contains(motherFamily)))
+                        foreach (GEDCOM.FamilyChild aChild in childFamilies)
                         {
-                            anIndiv.Add(new GEDCOM.Line("FAMS", (("@F" + motherFamily.ID) + "@")));
+                            GEDCOM.Line line = new GEDCOM.Line("FAMC", (("@F" + aChild.Family.ID) + "@"));
+                            if ((!GEDCOM.Utils.IsEmptyField(aChild.Pedigree)))
+                            {
+                                line.Add(new GEDCOM.Line("PEDI", aChild.Pedigree));
+                            }
+                            anIndiv.Add(line);
                         }
                     }
-                }
-                ArrayList childFamilies = aFamilyTracker.FamiliesForChild(person.m_ID);
-                if ((childFamilies != null))
-                {
-                    foreach (GEDCOM.FamilyChild aChild in childFamilies)
+                    mCount = 1 + mCount;
+                    if (((mCount % 50) == 0))
                     {
-                        GEDCOM.Line line = new GEDCOM.Line("FAMC", (("@F" + aChild.Family.ID) + "@"));
-                        if ((!GEDCOM.Utils.IsEmptyField(aChild.Pedigree)))
-                        {
-                            line.Add(new GEDCOM.Line("PEDI", aChild.Pedigree));
-                        }
-                        anIndiv.Add(line);
+                        System.Console.WriteLine("PROCESSED:{0}", mCount.ToString());
                     }
                 }
-                mCount = 1 + mCount;
-                if (((mCount % 50) == 0))
+                System.Console.WriteLine("INFO: Converting to GEDCOM");
+                ArrayList families = aFamilyTracker.AllFamilies();
+                if ((logWriter != null))
                 {
-                    System.Console.WriteLine("PROCESSED:{0}", mCount.ToString());
+                    logWriter.WriteLine("  Total families detected: {0}", families.Count);
+                    logWriter.Flush();
                 }
+                foreach (GEDCOM.Family TheFamily in families)
+                {
+                    GbConvert.Indiv father;
+                    GbConvert.Indiv mother;
+                    if ((!GEDCOM.Utils.IsEmptyField(TheFamily.Father) && indivs.ContainsKey(TheFamily.Father)))
+                    {
+                        father = ((Indiv)(indivs[TheFamily.Father]));
+                    }
+                    else
+                    {
+                        father = null;
+                    }
+                    if ((!GEDCOM.Utils.IsEmptyField(TheFamily.Mother) && indivs.ContainsKey(TheFamily.Mother)))
+                    {
+                        mother = ((Indiv)(indivs[TheFamily.Mother]));
+                    }
+                    else
+                    {
+                        mother = null;
+                    }
+                    if (((father != null) && (father.m_Sex == "F")) || ((mother != null) && (mother.m_Sex == "M")))
+                    {
+                        GEDCOM.Line familyLine = TheFamily.ToGEDCOM();
+                        TheFamily.SwapParents();
+                        familyLine = TheFamily.ToGEDCOM();
+                    }
+                    aDoc.Add(TheFamily.ToGEDCOM());
+                }
+                foreach (GbConvert.Source source in mBridge.Sources)
+                {
+                    aDoc.Add(source.ToGEDCOM());
+                }
+                foreach (GbConvert.Repository repository in mBridge.Repositories)
+                {
+                    aDoc.Add(repository.ToGEDCOM());
+                }
+                aDoc.Add(new GEDCOM.Line("TRLR"));
+                System.Console.WriteLine(("INFO: Writing " + outfile));
+                System.IO.File.WriteAllText(outfile, aDoc.Export());
+                return 0;
             }
-            System.Console.WriteLine("INFO: Converting to GEDCOM");
-            ArrayList families = aFamilyTracker.AllFamilies();
-            if ((logWriter != null))
+            finally
             {
-                logWriter.WriteLine("  Total families detected: {0}", families.Count);
-                logWriter.Flush();
+                mBridge.Close();
             }
-            foreach (GEDCOM.Family TheFamily in families)
-            {
-                GbConvert.Indiv father;
-                GbConvert.Indiv mother;
-                if ((!GEDCOM.Utils.IsEmptyField(TheFamily.Father) && indivs.ContainsKey(TheFamily.Father)))
-                {
-                    father = ((Indiv)(indivs[TheFamily.Father]));
-                }
-                else
-                {
-                    father = null;
-                }
-                if ((!GEDCOM.Utils.IsEmptyField(TheFamily.Mother) && indivs.ContainsKey(TheFamily.Mother)))
-                {
-                    mother = ((Indiv)(indivs[TheFamily.Mother]));
-                }
-                else
-                {
-                    mother = null;
-                }
-                if (((father != null) && (father.m_Sex == "F")) || ((mother != null) && (mother.m_Sex == "M")))
-                {
-                    GEDCOM.Line familyLine = TheFamily.ToGEDCOM();
-                    TheFamily.SwapParents();
-                    familyLine = TheFamily.ToGEDCOM();
-                }
-                aDoc.Add(TheFamily.ToGEDCOM());
-            }
-            foreach (GbConvert.Source source in mBridge.Sources)
-            {
-                aDoc.Add(source.ToGEDCOM());
-            }
-            foreach (GbConvert.Repository repository in mBridge.Repositories)
-            {
-                aDoc.Add(repository.ToGEDCOM());
-            }
-            aDoc.Add(new GEDCOM.Line("TRLR"));
-            System.Console.WriteLine(("INFO: Writing " + outfile));
-            System.IO.File.WriteAllText(outfile, aDoc.Export());
-            mBridge.Close();
-            return 0;
         }
 
 
@@ -363,6 +369,7 @@ namespace GbConvert
                 ret = GEDCOM.Utils.ParseDateSpec(line1);
                 System.Console.WriteLine(line1 + " --- " + ret);
             }
+            reader.Close();
             return 0;
         }
 
@@ -516,9 +523,9 @@ namespace GbConvert
             string empty;
             Ionic.Zip.ZipFile z = null;
             empty = null;
-            z = Ionic.Zip.ZipFile.Read(infile);
             try
             {
+                z = Ionic.Zip.ZipFile.Read(infile);
                 empty = GetTempFolder();
                 z.ExtractAll(empty);
                 return FindMainFile(empty, infile);
@@ -526,6 +533,13 @@ namespace GbConvert
             catch (Exception ex)
             {
                 System.Console.WriteLine("ExtractZipFile: Unable to extract {0} : {1}", infile, ex.Message);
+            }
+            finally
+            {
+                if ((z != null))
+                {
+                    z.Dispose();
+                }
             }
             return null;
         }
@@ -659,6 +673,13 @@ namespace GbConvert
                                 logWriter.WriteLine("Conversion for {0} failed: {1}", afile, ex1.Message);
                                 logWriter.Flush();
                             }
+                        }
+                        if ((file != afile))
+                        {
+                            // remove the folder the archive was extracted to, and the temp file that named it
+                            string tempFolder = System.IO.Path.GetDirectoryName(file);
+                            System.IO.Directory.Delete(tempFolder, true);
+                            System.IO.File.Delete(tempFolder.TrimEnd("0123456789".ToCharArray()));
                         }
                     }
                     else

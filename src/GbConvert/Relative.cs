@@ -31,6 +31,7 @@ namespace GbConvert
             }
 
             _tag = null;
+            m_Tag = m_TagType;  // kept when the tag-type table has no label for the type
             try
             {
                 _tag = m_Bridge.TagInfo(System.Convert.ToInt32(this.m_TagType));
@@ -109,11 +110,11 @@ namespace GbConvert
 
         public bool IsFather()
         {
-            return m_TagType.ToLower().Contains("father");
+            return m_Tag != null && m_Tag.ToLower().Contains("father");
         }
         public bool IsMother()
         {
-            return m_TagType.ToLower().Contains("mother");
+            return m_Tag != null && m_Tag.ToLower().Contains("mother");
         }
 
         public string Pedigree

@@ -119,7 +119,7 @@ namespace GbConvert
 			    if (addr != null)
     				gObj.Add(new GEDCOM.Line("ADDR", addr));
             }
-            else if (m_PlaceNumber != null && m_PlaceNumber != "")
+            else if (m_PlaceNumber != null && m_PlaceNumber != "" && m_PlaceNumber != "~~~~")
             {
                 gObj.Add(new GEDCOM.Line("ADDR", m_PlaceNumber));
             }

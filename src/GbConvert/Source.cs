@@ -75,7 +75,8 @@ namespace GbConvert
             if (!GEDCOM.Utils.IsEmptyField(m_AuthorID))
                 return m_AuthorID;
             regex = new Regex("~~~~~([^~]*)~~~~~~~~~([^~]*)");
-            match = regex.Match(m_Misc);
+            if (m_Misc != null)
+                match = regex.Match(m_Misc);
             if (match != null && match.Success)
             {
                 author = match.Groups[1].ToString();
@@ -99,7 +100,8 @@ namespace GbConvert
             Regex regex = null;
             match = null;
             regex = new Regex("~~~~~([^~]*)~~~~~~~~~([^~]*)");
-            match = regex.Match(m_Misc);
+            if (m_Misc != null)
+                match = regex.Match(m_Misc);
             if (match != null && match.Success)
             {
                 publication = match.Groups[2].ToString();

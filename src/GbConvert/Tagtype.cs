@@ -160,7 +160,7 @@ namespace GbConvert
 				m_AlttagHash["emigration"]     = "EMIG";
 				m_AlttagHash["probate"]        = "PROB";
 				m_AlttagHash["will"]           = "WILL";
-				m_AlttagHash["graduation"]     = "GRA";
+				m_AlttagHash["graduation"]     = "GRAD";
 				m_AlttagHash["retirement"]     = "RETI";
 				m_AlttagHash["event type"]     = "EVEN"; // catchall
 				//
@@ -168,7 +168,7 @@ namespace GbConvert
 				//
 				m_AlttagHash["caste"]          = "CAST";
 				m_AlttagHash["identifier number"] = "IDNO";
-				m_AlttagHash["number of children"] = "NCHR";
+				m_AlttagHash["number of children"] = "NCHI";
 				m_AlttagHash["property"]       = "PROP";
 				m_AlttagHash["residence"]      = "RESI";
 				m_AlttagHash["social Security number"] = "SSN";
@@ -194,7 +194,7 @@ namespace GbConvert
 				m_AlttagHash["confirm"]   = "CONF";
 				m_AlttagHash["1stcom"]    = "FCOM";
 				m_AlttagHash["ordn"]      = "ORDN";
-				m_AlttagHash["grad"]      = "GRA";
+				m_AlttagHash["grad"]      = "GRAD";
 				m_AlttagHash["emigr"]     = "EMIG";
 				m_AlttagHash["immigr"]    = "IMMI";
 				m_AlttagHash["nat"]       = "NATI";

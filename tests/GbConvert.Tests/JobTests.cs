@@ -29,6 +29,10 @@ namespace GbConvert.Tests
             Match repo = Regex.Match(ged, @"0 @SOURCE1@ SOUR \n1 TITL Parish register\n1 AUTH Parish clerk\n1 REPO @(REPO\d+)@\n");
             Assert.True(repo.Success);
             Assert.Contains("0 @" + repo.Groups[1].Value + "@ REPO \n1 NAME Springfield Archives\n", ged);
+            Assert.DoesNotContain("~~~~", ged);
+            Assert.Contains("2 SURN Brown\n1 TITL Lady\n1 SEX F\n1 DEAT \n2 NOTE at sea\n1 SOUR @SOURCE2@\n", ged);
+            Assert.Contains("1 OBJE\n2 TITL Portrait\n1 FAMS", ged);
+            Assert.Contains("0 @SOURCE2@ SOUR \n1 TITL Short register\n1 ABBR Reg\n0 ", ged);
             Assert.EndsWith("0 TRLR\n", ged);
         }
 
@@ -62,6 +66,13 @@ namespace GbConvert.Tests
 
             Assert.Equal(0, StandIn.Main(out _, zip));
             Assert.Contains("1 NAME Anne /Brown/", File.ReadAllText(Path.Combine(folder, "tree.ged")));
+
+            // an unreadable archive is reported and the others are still converted
+            File.WriteAllText(Path.Combine(folder, "broken.zip"), "not an archive");
+            File.Delete(Path.Combine(folder, "tree.ged"));
+            Assert.Equal(-4, StandIn.Main(out string output, Path.Combine(folder, "*.zip")));
+            Assert.Contains("ExtractZipFile: Unable to extract " + Path.Combine(folder, "broken.zip"), output);
+            Assert.True(File.Exists(Path.Combine(folder, "tree.ged")));
         }
 
         [Fact]
@@ -104,6 +115,15 @@ namespace GbConvert.Tests
             Assert.Contains("John /Smith/|Mary /Jones/\n", output);
             Assert.Contains("John /Smith/|Anne /Brown/\n", output);
             Assert.DoesNotContain("LOADED", output);
+
+            // relatives typed by index into the file's tag-type table
+            string indexed = StandIn.Write(StandIn.Folder(), "y.paf",
+                StandIn.Indiv("1", "M"), StandIn.Name("John", "Smith"),
+                StandIn.Indiv("2", "F"), StandIn.Name("Mary", "Jones"),
+                StandIn.Indiv("3", "M"), StandIn.Relative("1", "1"), StandIn.Relative("2", "2"),
+                "TAGTYPE Relationship|Father", "TAGTYPE Relationship|Mother");
+            Assert.Equal(0, StandIn.Main(out output, indexed, "-f"));
+            Assert.Contains("John /Smith/|Mary /Jones/\n", output);
         }
 
         [Fact]
@@ -145,11 +165,22 @@ namespace GbConvert.Tests
             string ged = StandIn.Convert("tree.tmg",
                 StandIn.Indiv("1", "M"), StandIn.Name("John", "Smith"),
                 StandIn.Indiv("2", "F"), StandIn.Name("Mary", "Jones"),
+                "  CITATION |1|1|Page 5\\nline a\\nline b",
+                "    SOURCE |1|Reg||Register|||||||Memo",
                 StandIn.Indiv("3", "F", "1", "2"), StandIn.Name("Jane", "Smith"));
 
             Match fam = Regex.Match(ged, @"0 @(F\d+)@ FAM\n1 HUSB @I1@\n1 WIFE @I2@\n1 CHIL @I3@\n");
             Assert.True(fam.Success);
             Assert.Contains("2 SURN Smith\n1 SEX F\n1 FAMC @" + fam.Groups[1].Value + "@\n0 ", ged);
+            Assert.Contains("2 PAGE Page 5\n2 DATA\n3 TEXT line a\n4 CONT line b\n", ged);
+        }
+
+        [Fact]
+        public void TmgWithNoIndividualsGivesNone()
+        {
+            GenBridge bridge = new GenBridge(StandIn.Write(StandIn.Folder(), "empty.tmg", "# no one"));
+
+            Assert.Null(bridge.GetIndiv(1));
         }
 
         [Fact]

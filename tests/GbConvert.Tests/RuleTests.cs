@@ -35,6 +35,9 @@ namespace GbConvert.Tests
 
         [Theory]
         [InlineData("NCHI", "3 per census", "1 NCHI 3\n2 NOTE per census\n")]
+        [InlineData("NMR", "about 3", "1 NMR \n2 NOTE about 3\n")]
+        [InlineData("BIRT", "Y", "1 BIRT Y\n")]
+        [InlineData("MARR", "Yorkshire", "1 MARR \n2 NOTE Yorkshire\n")]
         [InlineData("RESI", "Main street", "1 RESI \n2 NOTE Main street\n")]
         [InlineData("EVEN", "Fair", "1 EVEN \n2 NOTE Fair\n")]
         [InlineData("NOTE", "first\r\nsecond", "1 NOTE first\n2 CONT second\n")]
@@ -89,7 +92,8 @@ namespace GbConvert.Tests
             char sep = System.IO.Path.DirectorySeparatorChar;
 
             Assert.Equal("dir" + sep + "tree.ged", ApiObject.OutfileForPath("dir" + sep + "tree.ftw"));
-            Assert.Equal("dir.ged", ApiObject.OutfileForPath("dir" + sep + "proj"));
+            Assert.Equal("dir" + sep + "proj.ged", ApiObject.OutfileForPath("dir" + sep + "proj"));
+            Assert.Equal("tree.ged", ApiObject.OutfileForPath("tree.ftw"));
             Assert.True(ApiObject.IsZip("a.ZIP"));
             Assert.True(ApiObject.IsZip("a.Ftmb"));
             Assert.False(ApiObject.IsZip("a.paf"));
@@ -103,6 +107,9 @@ namespace GbConvert.Tests
             GenBridge paf = new GenBridge(StandIn.Write(folder, "tree.paf", "# empty"));
 
             Assert.Equal("BURI", Tagtype.AlternateTag(paf, "BuRiAl").m_GEDCOM);
+            Assert.Equal("GRAD", Tagtype.AlternateTag(paf, "Graduation").m_GEDCOM);
+            Assert.Equal("GRAD", Tagtype.AlternateTag(paf, "grad").m_GEDCOM);
+            Assert.Equal("NCHI", Tagtype.AlternateTag(paf, "Number of children").m_GEDCOM);
             Assert.Equal("MILT", Tagtype.AlternateTag(fdb, "MILT").m_GEDCOM);
             Assert.Equal("", Tagtype.AlternateTag(fdb, "Milt").m_GEDCOM);
             Assert.Equal("", Tagtype.AlternateTag(fdb, "MILITARY").m_GEDCOM);

@@ -71,7 +71,9 @@ namespace GbConvert.Tests
             => "  RELATIVE " + string.Join("|", id, type, "Y", "", "", "", "birth");
 
         // A man (1) with three marriages listed latest first, the earliest with a divorce; a child
-        // (3) with a dated birth, its place and a citation whose source has a repository
+        // (3) with a dated birth, its place and a citation whose source has a repository (its place
+        // number the empty placeholder); a wife (4) with a title event, a death with the placeholder
+        // date, a citation of a short source record and an exhibit with only a name
         public static readonly string[] Family =
         {
             Indiv("1", "M"), Name("John", "Smith"),
@@ -85,8 +87,13 @@ namespace GbConvert.Tests
             "    PLACE City=Springfield~State=Ohio|||",
             "    CITATION " + Fields(16, (1, "1"), (2, "1"), (12, "Page 12"), (13, "Entry of birth")),
             "      SOURCE " + Fields(21, (1, "1"), (4, "Parish register"), (12, "Parish clerk")),
-            "        REPOSITORY " + Fields(12, (1, "Springfield Archives"), (5, "1")),
+            "        REPOSITORY " + Fields(12, (1, "Springfield Archives"), (2, "~~~~"), (5, "1")),
             Indiv("4", "F"), Name("Anne", "Brown"),
+            Event("Title", "4", "0", "", "Lady"),
+            Event("Death", "4", "0", "0000/00/00 ", "at sea"),
+            "  CITATION |2|2",
+            "    SOURCE |2|Reg||Short register",
+            "  EXHIBIT Portrait",
             Indiv("5", "F"), Name("Ruth", "Green"),
         };
     }
