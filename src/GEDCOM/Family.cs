@@ -158,7 +158,6 @@ namespace GEDCOM
 			Line result = null;
 			Event @event;
 			IEnumerator enumerator = null;
-			string child = null;
 			bool bDivorce = false;
 			bool bDiv = false;
 

@@ -32,9 +32,8 @@ namespace GEDCOM
 		public  Family FindAdd( string father, string mother, GbConvert.Event evt )
 		{
 			Family target;
-			ArrayList fatherList, motherList = null, fatherArrayList=null, motherArrayList=null;
+			ArrayList fatherList, motherList = null;
 
-			motherList = fatherArrayList = motherArrayList =  null;
 			target = null;
 
 			fatherList = null;

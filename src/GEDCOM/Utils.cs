@@ -213,7 +213,6 @@ namespace GEDCOM
         {
             Match matches = null;
             Regex regexp = null;
-            DateTime dt = new DateTime();
             ValueType nullValue = null;
 
             // Does the date have a prefix, such as Before:yyyy/mm/dd?

@@ -565,10 +565,7 @@ namespace GbConvert
             Line   l;
             string label;
             Line   ln;
-            Place  pl;
             string descr;
-
-            System.Text.UTF8Encoding encoding;
 
             IEnumerator  er;
             IEnumerator  xr;
@@ -586,10 +583,7 @@ namespace GbConvert
             xb       = null;
 
             gedt    = null;
-            encoding = null;
 
-            pl      = null;
-            encoding = null;
 
             ln = null;
 
@@ -627,7 +621,6 @@ namespace GbConvert
                 return null;
             }
 
-            encoding = new System.Text.UTF8Encoding();
             l = new Line(gedt, m_Note);
 
             // If the EventTagType (when openned) was "Fact xxx" then restore it

@@ -118,7 +118,7 @@ namespace GbConvert
 				try {
 					m_NextIndiv = m_NextIndiv + 1;
 					result = Module1.GbIndiv(m_NextIndiv, m_ResultBuffer, m_Message);
-				} catch (System.Exception e1) {
+				} catch (System.Exception) {
 					result = 100;
 				}
 				CheckApiException("GbIndiv(" + m_NextIndiv + ")", result, m_Message.ToString());
@@ -263,7 +263,7 @@ namespace GbConvert
 			try {
 				result = Module1.GbTagTypeDirect(index, m_ResultBuffer, m_Message);
 			}
-			catch (System.Exception e1) {
+			catch (System.Exception) {
                 result = 100;
 			}
 			CheckApiException("GbTagTypeDirect(" + index + ")", result, m_Message);
@@ -317,7 +317,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbEvent(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {
@@ -340,7 +340,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbName(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
                     result = 100;
 				}
 				if (result == 1) {
@@ -363,7 +363,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbRelative(param1, m_ResultBuffer, m_Message);
 				}
-                catch (System.Exception e1)
+                catch (System.Exception)
                 {
                     result = 100;
                 }
@@ -387,7 +387,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbExhibit(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {
@@ -410,7 +410,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbPlaces(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {
@@ -433,7 +433,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbTagType(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {
@@ -456,7 +456,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbCitation(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {
@@ -482,7 +482,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbSource(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {
@@ -522,7 +522,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbRepository(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {
@@ -561,7 +561,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbTask(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {
@@ -584,7 +584,7 @@ namespace GbConvert
 				try {
 					result = Module1.GbWitness(param1, m_ResultBuffer, m_Message);
 				}
-				catch (System.Exception e1) {
+				catch (System.Exception) {
 					result = 100;
 				}
 				if (result == 1) {

@@ -217,7 +217,7 @@ namespace GbConvert
         }
 
         // method Dump: dump all Name fields to Console.
-        public void Dump()
+        public new void Dump()
         {
             IEnumerator ie, it = null;
             Citation c = null;

@@ -26,7 +26,7 @@ namespace GbConvert
        	m_IsPrincipal = fields[f];
         f = f + 1;
       }
-      catch (Exception ex)
+      catch (Exception)
       {
         //ignore it as some records are trimmed and do not have as many passed as expected
       }
