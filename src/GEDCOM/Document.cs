@@ -30,9 +30,7 @@ namespace GEDCOM {
           // Each top-level line writes its own children recursively at deeper levels.
           lines.Append(line.Export(0));
         }
-		string linesTmp = null;
-		linesTmp = lines.ToString();
-        return linesTmp;
+        return lines.ToString();
       }
 
       public static bool IsNumeric(string tag) {

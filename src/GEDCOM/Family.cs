@@ -118,8 +118,6 @@ namespace GEDCOM
 						return @event;
 					}
 				}
-				@event = null;
-				
 				return null;
 			}
 		}
@@ -138,8 +136,6 @@ namespace GEDCOM
 						return @event;
 					}
 				}
-				@event = null;
-				
 				return null;
 			}
 		}
@@ -161,8 +157,6 @@ namespace GEDCOM
 			bool bDivorce = false;
 			bool bDiv = false;
 
-			enumerator = null;
-			@event = null;
 			// FAM Record
 			result = new Line("FAM",null,"F" + this.m_Index);
 	

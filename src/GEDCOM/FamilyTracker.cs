@@ -36,10 +36,8 @@ namespace GEDCOM
 
 			target = null;
 
-			fatherList = null;
 			if( father != mother )
 			{
-				motherList = null;
 				if( father != null )
 				{
 					motherList = (ArrayList )this.fatherHash[father];
@@ -60,8 +58,6 @@ namespace GEDCOM
 						this.motherHash[mother] = fatherList;
 					}
 				}
-
-				target = null;
 
 				//check to see if this family already exists
 				if ( motherList != null )
@@ -116,12 +112,6 @@ namespace GEDCOM
 			IEnumerator e, e2;
 			ArrayList aryList;
 			ArrayList motherList = null;
-
-			motherList = aryList = null;
-			target = null;
-			e2 = null;
-			e = null;
-			fam = null;
 
 			if( father != mother )
 			{
@@ -190,9 +180,6 @@ namespace GEDCOM
 			FamilyChild family;
 			ArrayList familyList = null;
 
-			e = null;
-
-			family = null;
 			e2 = this.childHash.Values.GetEnumerator();
 			try
 			{
@@ -223,11 +210,8 @@ namespace GEDCOM
 
 		public  FamilyChild FindAddChild( string child, string pedigree )
 		{
-			FamilyChild target, fam;
+			FamilyChild target;
 			ArrayList desiredChildren = null;
-
-			desiredChildren =  null;
-			target = null;
 
 			IEnumerator e = null;
 			FamilyChild fam2 = null;
@@ -262,46 +246,39 @@ namespace GEDCOM
 			if ( target == null )
 			{
 				target = new FamilyChild( child, pedigree );
-				((ArrayList )this.childHash[child]).Add( target );
+				desiredChildren.Add( target );
 			}
 
-			fam = (FamilyChild )target;
-
-			return fam;
+			return target;
 		}
 
 		public  ArrayList FamiliesForChild( string child )
 		{
-			ArrayList list = (ArrayList )this.childHash[child];
-			return list;
+			return (ArrayList )this.childHash[child];
 		}
 
 		public  ArrayList ByFather( string father )
 		{
-			ArrayList a = null;
+			ArrayList a = (ArrayList )this.fatherHash[father];
 
-			a = (ArrayList )this.fatherHash[father];
 			if ( a != null )
 			{
 				a.Sort( null );
 			}
-			ArrayList rtnValue = a;
 
-			return rtnValue;
+			return a;
 		}
 
 		public  ArrayList ByMother( string mother )
 		{
-			ArrayList a = null;
+			ArrayList a = (ArrayList )this.motherHash[mother];
 
-			a = (ArrayList )this.motherHash[mother];
 			if ( a != null )
 			{
 				a.Sort( null );
 			}
-			ArrayList rtnValue = a;
 
-			return rtnValue;
+			return a;
 		}
 
 		public  ArrayList AllFamilies()
@@ -311,12 +288,6 @@ namespace GEDCOM
 			ArrayList list, target;
 			IEnumerator e, e2;
 			Family fam, myfam;
-
-			e2 = null;
-			myfam = null;
-			e = null;
-			fam = null;
-			target = null;
 
 			l = new ArrayList();
 			e2 = this.fatherHash.Values.GetEnumerator();
@@ -381,9 +352,7 @@ namespace GEDCOM
 				if ( e is IDisposable ) ((IDisposable )e).Dispose();
 			}
 
-			ArrayList rtnValue = l;
-
-			return rtnValue;
+			return l;
 		}
 	}
 }

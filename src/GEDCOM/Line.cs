@@ -74,7 +74,6 @@ namespace GEDCOM {
       string line = null;
 
       splits = null;
-      match = null;
       string curLine = null;
       
       // set my children to a new ArrayList    
@@ -263,9 +262,7 @@ namespace GEDCOM {
         {
             lines.Append(line.Export(level));
         }
-		string linesTmp = null;
-		linesTmp = lines.ToString();
-        return linesTmp;
+        return lines.ToString();
       }
       else {
         // get this instances indentation level
@@ -292,15 +289,13 @@ namespace GEDCOM {
             // depth-first output.
             lines.Append(line.Export(level + 1));
         }
-		string linesTmp = null;
-		linesTmp = lines.ToString();
-        return linesTmp;
+        return lines.ToString();
       }
     }
 
     public ArrayList Children {
       // Returns the live list, so adding to it changes what Export writes.
-      get {ArrayList children = m_Lines; return children;}
+      get {return m_Lines;}
     }
   }
 }

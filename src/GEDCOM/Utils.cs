@@ -15,12 +15,6 @@ namespace GEDCOM
 		public static Line Header(string dest, string charset, string format)
 		{
 			Line head, gedc, sour, corp, addr;
-			Line retvalue = null;
-
-			gedc = null;
-			sour = null;
-			corp = null;
-			addr = null;
 
 			head = new Line("HEAD");
 			gedc = new Line("GEDC");
@@ -48,8 +42,7 @@ namespace GEDCOM
 			head.Add(new Line("DATE", FormatDate(time)));
 			head.Add(new Line("CHAR", charset));
 
-			retvalue = head;
-			return retvalue;
+			return head;
 		}
 
 		// Given a date prefix replace with the GEDCOM predefined qualifier
@@ -140,8 +133,6 @@ namespace GEDCOM
 			string[] newlines = null;
 			string[] lines = null;
 
-			lines = null;
-
 			newlineWindows = "\r\n";
 			newlineUnix = "\n\r";
 			newlines = new string[2];
@@ -163,9 +154,6 @@ namespace GEDCOM
 			int y,m,d;
 			string ret;
 
-			ret = null;
-
-			matches = null;
 			regexp = new Regex("([0-9][0-9][0-9][0-9])/([0-9][0-9])/([0-9][0-9])");
 			matches = regexp.Match(date);
 			if (matches != null && matches.Success) {
@@ -213,7 +201,6 @@ namespace GEDCOM
         {
             Match matches = null;
             Regex regexp = null;
-            ValueType nullValue = null;
 
             // Does the date have a prefix, such as Before:yyyy/mm/dd?
             regexp = new Regex(@"\s*(.+)\s*:\s*(.+)");
@@ -232,7 +219,7 @@ namespace GEDCOM
             {
                 date1.Append(ParseDate(matches.Groups[1].ToString()));
                 date2.Append(ParseDate(matches.Groups[2].ToString()));
-                return (ValueType)Utils.ParseDateToDateTime(matches.Groups[1].ToString());
+                return Utils.ParseDateToDateTime(matches.Groups[1].ToString());
             }
 
             regexp = new Regex(@"([0-9][0-9][0-9][0-9]/[0-9][0-9]/[0-9][0-9])");
@@ -244,13 +231,13 @@ namespace GEDCOM
                 {
                     date1.Append(newDate);
 
-                    return (ValueType)Utils.ParseDateToDateTime(matches.Groups[1].ToString());
+                    return Utils.ParseDateToDateTime(matches.Groups[1].ToString());
                 }
             }
 
             date1.Append(inputDate);
 
-            return nullValue;
+            return null;
         }
 
         /*

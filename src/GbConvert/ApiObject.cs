@@ -101,8 +101,7 @@ namespace GbConvert
 		public static string FormatName(int format)
 		{ 
 			// A code with no entry in the table yields null.
-			string name = (string)m_FormatHash[format];
-			return name;
+			return (string)m_FormatHash[format];
 		}
 
 
@@ -111,39 +110,21 @@ namespace GbConvert
 		public static string[] ParseFields(string fieldstr)
 		{	
 			// split on the pipe character, allowing empty records
-			string stringToSplit = null;
-			stringToSplit = "|";
-
-		string[] splitString;
-
 			// String.Split keeps empty pieces, so "a||b" gives three fields with an empty middle
 			// one, and later fields keep their positions.
-			splitString = fieldstr.Split(stringToSplit.ToCharArray());
-			return splitString;
+			return fieldstr.Split('|');
 		}
 
 		public static string[] ParseList(string fieldstr)
 		{	
 			// split on the tilde character, allowing empty records
-			string stringToSplit = null;
-			stringToSplit = "~";
-
-		string[] stringList;
-
-			stringList = fieldstr.Split(stringToSplit.ToCharArray());
-			return stringList;
+			return fieldstr.Split('~');
 		}
 
 		public static string[] ParseKV(string fieldstr)
 		{	
 			// split on the equals character, allowing empty records
-			string stringToSplit = null;
-			stringToSplit = "=";
-
-		string[] kPair;
-
-			kPair = fieldstr.Split(stringToSplit.ToCharArray());
-			return kPair;
+			return fieldstr.Split('=');
 		}
 
 		public static string OutfileForPath(string inpath)

@@ -160,7 +160,6 @@ namespace GbConvert
 			text    = m_Text;
 			srcnote = m_Detail;
 
-			top  = null; data = null;
 			if (m_Source.IsSingleLine())
 			{
 				top = new GEDCOM.Line("SOUR", m_Source.Title);
@@ -218,7 +217,6 @@ namespace GbConvert
 			if (!GEDCOM.Utils.IsEmptyField(m_Detail))
 				srcdate = GEDCOM.Utils.ParseDateSpec(m_Detail);
 
-			top  = null; data = null;
 			if (m_Source.IsSingleLine())
 			{
 				top = new GEDCOM.Line("SOUR", m_Source.Title);
@@ -271,7 +269,6 @@ namespace GbConvert
 			if (!GEDCOM.Utils.IsEmptyField(m_Memo))
 				srcdate = GEDCOM.Utils.ParseDateSpec(m_Memo);
 
-			top  = null; data = null;
 			if (m_Source.IsSingleLine())
 			{
 				top = new GEDCOM.Line("SOUR", m_Source.Title);

@@ -53,9 +53,7 @@ namespace GbConvert
 
         protected ValueType Get_Date()
         {
-            ValueType t;
-            t = Utils.DateSpecToDateTime(m_Date);
-            return t;
+            return Utils.DateSpecToDateTime(m_Date);
         }
 
         // =========================================
@@ -520,17 +518,12 @@ namespace GbConvert
 
         public string GEDCOMTag()
         {
-            string tag;
-
-            tag = null;
-
             if ((m_Tagtypes == null) || (m_Tagtypes.Count == 0))
             {
                 return null;
             }
 
-            tag = ((Tagtype) m_Tagtypes[0]).m_GEDCOM;
-            return tag;
+            return ((Tagtype) m_Tagtypes[0]).m_GEDCOM;
         }
     
         public void SetGEDCOMTag(string tag)

@@ -39,8 +39,6 @@ namespace GbConvert
             Exhibit Exhibit = null;
             ArrayList Exhibits = null;
 
-            Exhibit = null;
-
             Exhibits = new ArrayList();
             Exhibit = bridge.FirstExhibit();
             while (Exhibit != null)
@@ -111,7 +109,6 @@ namespace GbConvert
         public Exhibit(GenBridge bridge, string Fieldstr) : base(bridge)
         {
             PopulateFields(Fieldstr);
-            return;
         }
 
         public String m_Name;

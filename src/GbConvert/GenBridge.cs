@@ -58,7 +58,6 @@ namespace GbConvert
 			int result = -1;
 			string[] results = null;
 			int count;
-			Exception e = null;
 
 			try {
 				result = Module1.GbIndiv(0,m_ResultBuffer,m_Message);
@@ -73,8 +72,7 @@ namespace GbConvert
 				} else {
 					Console.WriteLine("WARN: UpdateIndivCount error {0} message {1}",result,m_Message.ToString());
 				}
-			} catch (Exception exception) {
-				e = exception;
+			} catch (Exception e) {
 				Console.WriteLine("WARN: UpdateIndivCount exception {0} Input {1}",e.Message,m_ResultBuffer.ToString());
 			}
 			count = -1;
@@ -498,7 +496,6 @@ namespace GbConvert
 
 			result_string = m_ResultBuffer.ToString();
 			sourceNumber = Source.SourceNumber(result_string);
-			source = null;
 			if (!Utils.IsEmptyField(sourceNumber)) {
 				source = (Source) m_SourcesHash[sourceNumber];
 			}
@@ -538,7 +535,6 @@ namespace GbConvert
 
 			result_string = m_ResultBuffer.ToString();
 			repoNumber = Repository.RepositoryNumber(result_string);
-			repo = null;
 			if (!Utils.IsEmptyField(repoNumber)) {
 				repo = (Repository) m_RepoHash[repoNumber];
 			}
@@ -602,8 +598,7 @@ namespace GbConvert
 		protected string GetFormat()
 		{
 			// Return with friendly name for this format
-			string s = FormatName(m_FileFormat);
-			return s;
+			return FormatName(m_FileFormat);
 		}
 
         protected int m_IndivCount;             // Num of indivs processed

@@ -114,12 +114,10 @@ public int Valid()
 public ArrayList EventsOfGEDCOMTag( string tag )
 {
 	ArrayList tempList;
-	Event e;
 
 	tempList = new ArrayList();
-	foreach (Event iterator_e in m_Events)
+	foreach (Event e in m_Events)
 	{ 
-		e = iterator_e ;
 		if (e.GEDCOMTag() == tag)
 		{
 			tempList.Add( e );
@@ -238,7 +236,6 @@ Console.WriteLine( "" );
 public Line ToGEDCOM()
 {
 	Line result = null;
-	Event e;
 	Line l;
 	string TitleStr;
 	ArrayList listT;
@@ -249,8 +246,6 @@ public Line ToGEDCOM()
 	bool FoundMEDICAL;
 	bool FoundREFN;
 	bool GotCOD;
-	Exhibit ex;
-	Citation ci;
 
 	TitleStr = null;
 	listAKA = null;
@@ -258,11 +253,8 @@ public Line ToGEDCOM()
 	FTMIndi = null;
 	listT = null;
 	result = null;
-	e = null;
 	l = null;
-	ci = null;
 
-	ex = null;
 	n = null;
 
 
@@ -328,9 +320,8 @@ public Line ToGEDCOM()
 		m_REFID = m_ReferenceNumber;
 	}
 
-	foreach (Event iterator_e in m_Events)
+	foreach (Event e in m_Events)
 	{ 
-		e = iterator_e ;
 		if ((e.GEDCOMTag() != "MARR") && (e.GEDCOMTag() != "DIV"))
 		{
 			if (e.GEDCOMTag() == "_MEDICAL")
@@ -390,18 +381,16 @@ public Line ToGEDCOM()
 
 	if (m_Citations != null)
 	{
-		foreach (Citation iterator_ci in m_Citations)
+		foreach (Citation ci in m_Citations)
 		{ 
-			ci = iterator_ci ;
 			result.Add( ci.ToGEDCOM());
 		}
 	}
 
 	if (m_Exhibits != null)
 	{
-		foreach (Exhibit iterator_ex in m_Exhibits)
+		foreach (Exhibit ex in m_Exhibits)
 		{ 
-			ex = iterator_ex ;
 			result.Add( ex.ToGEDCOM());
 		}
 	}
@@ -424,9 +413,7 @@ public string FullName
 {
 	get
 	{
-		Name n = null;
-
-		n = Name.BestName(m_Names);
+		Name n = Name.BestName(m_Names);
 
 		if (n != null)
 		{
@@ -439,15 +426,11 @@ public string FullName
 public ArrayList GetFathers()
 {
 	ArrayList listFathers;
-	Relative r;
-	listFathers = null;
-	r = null;
 
 	listFathers = new ArrayList();
 
-	foreach (Relative iterator_r in m_Relatives)
+	foreach (Relative r in m_Relatives)
 	{ 
-		r = iterator_r ;
 		if ( (r.IsFather()) && (!Utils.IsEmptyField(r.m_ID)) )
 		{
 			listFathers.Add( r );
@@ -468,15 +451,11 @@ public ArrayList Fathers
 public ArrayList GetMothers()
 {
 	ArrayList listMothers;
-	Relative r;
-	listMothers = null;
-	r = null;
 
 	listMothers = new ArrayList();
 
-	foreach (Relative iterator_r in m_Relatives)
+	foreach (Relative r in m_Relatives)
 	{ 
-		r = iterator_r ;
 		if ( (r.IsMother()) && (!Utils.IsEmptyField(r.m_ID)) )
 		{
 			listMothers.Add( r );

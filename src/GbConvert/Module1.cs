@@ -78,10 +78,8 @@ namespace GbConvert
 
         internal static unsafe int showstatus(string func, int res, sbyte* b, sbyte* m)
         {
-            string str1 = null;
-            string str2 = null;
-            str1 = new string(b);
-            str2 = new string(m);
+            string str1 = new string(b);
+            string str2 = new string(m);
             System.Console.WriteLine((string.Concat((func + ": Res: "), res.ToString()) + " buf ") + str1 + " msg " + str2);
             return 0;
         }
@@ -89,23 +87,18 @@ namespace GbConvert
 
         internal static ArrayList FamilyTags()
         {
-            ArrayList tags = null;
-            if (tags == null)
-            {
-                tags = new ArrayList();
-                tags.Add("MARR");
-                tags.Add("DIV");
-                tags.Add("NCHI");
-                tags.Add("ENGA");
-                tags.Add("MARB");
-                tags.Add("MARC");
-                tags.Add("MARL");
-                tags.Add("MARS");
-                tags.Add("DIVF");
-                tags.Add("ANUL");
-            }
-            ArrayList result = tags;
-            return result;
+            ArrayList tags = new ArrayList();
+            tags.Add("MARR");
+            tags.Add("DIV");
+            tags.Add("NCHI");
+            tags.Add("ENGA");
+            tags.Add("MARB");
+            tags.Add("MARC");
+            tags.Add("MARL");
+            tags.Add("MARS");
+            tags.Add("DIVF");
+            tags.Add("ANUL");
+            return tags;
         }
 
 
@@ -326,9 +319,7 @@ namespace GbConvert
                     }
                     if (((father != null) && (father.m_Sex == "F")) || ((mother != null) && (mother.m_Sex == "M")))
                     {
-                        GEDCOM.Line familyLine = TheFamily.ToGEDCOM();
                         TheFamily.SwapParents();
-                        familyLine = TheFamily.ToGEDCOM();
                     }
                     aDoc.Add(TheFamily.ToGEDCOM());
                 }
@@ -356,8 +347,6 @@ namespace GbConvert
         {
             string line1, ret;
             System.IO.StreamReader reader = null;
-            line1 = null;
-            ret = null;
             reader = new System.IO.StreamReader(file);
             for (; ; )
             {
@@ -413,7 +402,6 @@ namespace GbConvert
         }
 
 
-        [return: MarshalAs(UnmanagedType.U1)]
         internal static bool IsWild(string inpath)
         {
             string name;
@@ -427,14 +415,9 @@ namespace GbConvert
             string path2;
             int i;
             System.IO.FileInfo info;
-            System.IO.FileInfo[] infos1;
             string name = null;
-            path2 = null;
             System.IO.FileInfo[] list;
             System.IO.DirectoryInfo dir = null;
-            list = null;
-            infos1 = null;
-            info = null;
             name = System.IO.Path.GetFileName(inpath);
             path2 = System.IO.Path.GetDirectoryName(inpath);
             if ((((path2 == null) || (path2 == ""))))
@@ -444,11 +427,10 @@ namespace GbConvert
             System.Console.WriteLine("filename {0} directory {1}", name, path2);
             dir = new System.IO.DirectoryInfo(path2);
             list = dir.GetFiles(name);
-            infos1 = list;
             i = 0;
-            while ((i < infos1.Length))
+            while ((i < list.Length))
             {
-                info = infos1[i];
+                info = list[i];
                 System.Console.WriteLine(("Adding " + info.FullName));
                 infiles.Add(info.FullName);
                 i = 1 + i;
@@ -463,18 +445,15 @@ namespace GbConvert
             string file = null;
             dir = null;
             file = System.IO.Path.GetTempFileName();
-            dir = null;
             i = 0;
             while (((i < 1000) & (dir == null)))
             {
                 try
                 {
-                    int suffix;
                     dir = System.IO.Directory.CreateDirectory((file + i.ToString()));
                     if ((dir != null))
                     {
-                        suffix = i;
-                        return (file + suffix.ToString());
+                        return (file + i.ToString());
                     }
                 }
                 catch (Exception)
@@ -491,21 +470,16 @@ namespace GbConvert
         {
             int i2;
             System.IO.FileInfo file;
-            System.IO.FileInfo[] infos1;
             string name = null;
             System.IO.DirectoryInfo dir = null;
             System.IO.FileInfo[] list;
-            infos1 = null;
-            list = null;
-            file = null;
             name = System.IO.Path.GetFileNameWithoutExtension(infile);
             dir = new System.IO.DirectoryInfo(tempFolder);
             list = dir.GetFiles("*.*");
-            infos1 = list;
             i2 = 0;
-            while ((i2 < infos1.Length))
+            while ((i2 < list.Length))
             {
-                file = infos1[i2];
+                file = list[i2];
                 if ((GbConvert.ApiObject.FormatForExtension(System.IO.Path.GetExtension(file.FullName)) > 0))
                 {
                     System.Console.WriteLine("Main file for {0} is {1}", infile, file.FullName);
@@ -522,7 +496,6 @@ namespace GbConvert
         {
             string empty;
             Ionic.Zip.ZipFile z = null;
-            empty = null;
             try
             {
                 z = Ionic.Zip.ZipFile.Read(infile);
@@ -596,7 +569,6 @@ namespace GbConvert
             afile = null;
             outfile = null;
             ApiObject.ApiInit();
-            logWriter = null;
             logIt = false;
             if ((args.Length < 1))
             {
@@ -610,8 +582,7 @@ namespace GbConvert
                 System.DateTime timeNow;
                 if ((args.Length > 1))
                 {
-                    bool cond1 = args[1] == "-log";
-                    if (cond1)
+                    if ((args[1] == "-log"))
                     {
                         logIt = true;
                     }

@@ -46,7 +46,6 @@ namespace GbConvert
         {
             Name name = null;
             ArrayList names = null;
-            name = null;
 
             names = new ArrayList();
             name = bridge.FirstName();
@@ -137,8 +136,7 @@ namespace GbConvert
         {
             get
             {
-                string s = GetLabel();
-                return s;
+                return GetLabel();
             }
         }
 
@@ -222,8 +220,6 @@ namespace GbConvert
             IEnumerator ie, it = null;
             Citation c = null;
             Tagtype t = null;
-            ie = null;
-            c = null;
             Console.WriteLine("---- REC Name ----");
             Console.WriteLine("Name : " + m_Name);
 
@@ -288,7 +284,6 @@ namespace GbConvert
         public Name(GenBridge bridge, string fieldstr) : base(bridge, fieldstr)
         {
             PopulateFields(fieldstr);
-            return;
         }
 
         protected System.Collections.ArrayList m_Citations;

@@ -46,7 +46,6 @@ namespace GbConvert
 			Place place = null;
 			System.Collections.ArrayList placesAll = null;
 
-			place = null;
 			placesAll = new System.Collections.ArrayList();
 
 			// for the record types let's add to the arraylist
@@ -75,7 +74,6 @@ namespace GbConvert
       string fieldValue = null;
       TaggedList tagList = null; // splits the description into its parts
 
-      descriptionTmp = null;
       // A null or empty description returns null before any TaggedList is built.
       if (m_Description == null || m_Description == "")
       { 

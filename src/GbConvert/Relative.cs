@@ -30,7 +30,6 @@ namespace GbConvert
             {
             }
 
-            _tag = null;
             m_Tag = m_TagType;  // kept when the tag-type table has no label for the type
             try
             {
@@ -61,8 +60,6 @@ namespace GbConvert
         {
             Relative Relative = null;
             ArrayList Relatives = null;
-
-            Relative = null;
 
             Relatives = new ArrayList();
             Relative = bridge.FirstRelative();

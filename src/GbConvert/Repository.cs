@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Collections;
-using System.Runtime.InteropServices;
 
 namespace GbConvert
 {
@@ -29,10 +28,7 @@ namespace GbConvert
         {
             get
             {
-                int x;
-
-                x = m_Index;
-                return "REPO" + x.ToString();
+                return "REPO" + m_Index.ToString();
             }
         }
 
@@ -44,7 +40,6 @@ namespace GbConvert
          * Determine if a repository contains enough information to actually
          * be exported.
          */
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool IsEmpty()
         {
             if (!GEDCOM.Utils.IsEmptyField(m_Name))

@@ -71,7 +71,6 @@ namespace GbConvert
             Match match = null;
             String author;
             Regex regex = null;
-            match = null;
             if (!GEDCOM.Utils.IsEmptyField(m_AuthorID))
                 return m_AuthorID;
             regex = new Regex("~~~~~([^~]*)~~~~~~~~~([^~]*)");
@@ -98,7 +97,6 @@ namespace GbConvert
             Match match = null;
             String publication;
             Regex regex = null;
-            match = null;
             regex = new Regex("~~~~~([^~]*)~~~~~~~~~([^~]*)");
             if (m_Misc != null)
                 match = regex.Match(m_Misc);
@@ -115,7 +113,7 @@ namespace GbConvert
 
         public bool IsSingleLine()
         {
-            return (m_Memo == "" && Author == "" && Publication == "") ? true : false;
+            return (m_Memo == "" && Author == "" && Publication == "");
         }
 
         public string XrefID {
@@ -163,7 +161,6 @@ namespace GbConvert
             String note;
             IEnumerator ie;
             Repository repo;
-            source = null;
             if (IsSingleLine())
                 return null;
 
@@ -240,8 +237,6 @@ namespace GbConvert
             Source Source = null;
             ArrayList Sources = null;
 
-            Source = null;
-
             Sources = new ArrayList();
             Source = bridge.FirstSource();
             while (Source != null)
@@ -275,10 +270,6 @@ namespace GbConvert
             Task tl = null;
             Repository repo = null;
             Citation c = null;
-            it = null;
-            repo = null;
-            ie = null;
-            tl = null;
             Console.WriteLine("  ---- REC Source ----");
             Console.WriteLine("ShouldAppearOnMSL : " + m_ShouldAppearOnMSL);
             Console.WriteLine("RecordNumber : " + m_RecordNumber);

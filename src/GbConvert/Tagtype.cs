@@ -82,7 +82,6 @@ namespace GbConvert
 			Tagtype tagtype = null;
 			System.Collections.ArrayList tagsAll = null;
 
-			tagtype = null;
 			tagsAll = new System.Collections.ArrayList();
 
 			// for the records let's add to the arraylist
@@ -111,11 +110,6 @@ namespace GbConvert
       System.Text.RegularExpressions.Regex tagReg = null;
       System.Text.RegularExpressions.Match match = null;
 
-      tagType = null;
-      tagReg = null;
-      match = null;
-
-			tagType = null;
 			// The table is built only on the first call; later calls reuse it.
 			if (m_AlttagHash == null)
 			{ 
@@ -293,8 +287,7 @@ namespace GbConvert
 			// "|||BURI" splits into three empty strings and BURI, and the remaining fields stay
 			// null. When no tag was found, concatenating null gives "|||", so m_GEDCOM becomes an
 			// empty string rather than null.
-			Tagtype recNew = new Tagtype(bridge, "|||" + tagType);
-			return recNew;
+			return new Tagtype(bridge, "|||" + tagType);
 		}
 
 		/// <summary>

@@ -37,7 +37,6 @@ namespace GbConvert
 			Witness recwitness = null;
 			System.Collections.ArrayList recwitnesssAll = null;
 
-			recwitness = null;
 			recwitnesssAll = new System.Collections.ArrayList();
 
 			// for the records let's add to the arraylist
