@@ -307,13 +307,13 @@ namespace GbConvert
 			Module1.GbClose(m_Message);
 		}
 
-		protected Event GetEvent(int param1)
+		protected Event GetEvent(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbEvent(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbEvent(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -321,7 +321,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null; // end of list
 				}
-				CheckApiException("GbEvent(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbEvent(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
@@ -330,13 +330,13 @@ namespace GbConvert
 			return new Event(this, m_ResultBuffer.ToString());
 		}
 
-		protected Name GetName(int param1)
+		protected Name GetName(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbName(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbName(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
                     result = 100;
@@ -344,7 +344,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null;
 				}
-				CheckApiException("GbName(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbName(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
@@ -353,13 +353,13 @@ namespace GbConvert
 			return new Name(this, m_ResultBuffer.ToString());
 		}
 
-		protected Relative GetRelative(int param1)
+		protected Relative GetRelative(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbRelative(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbRelative(first, m_ResultBuffer, m_Message);
 				}
                 catch (System.Exception)
                 {
@@ -368,7 +368,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null;
 				}
-				CheckApiException("GbRelative(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbRelative(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
@@ -377,13 +377,13 @@ namespace GbConvert
 			return new Relative(this, m_ResultBuffer.ToString());
 		}
 
-		protected Exhibit GetExhibit(int param1)
+		protected Exhibit GetExhibit(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbExhibit(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbExhibit(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -391,7 +391,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null;
 				}
-				CheckApiException("GbExhibit(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbExhibit(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
@@ -400,13 +400,13 @@ namespace GbConvert
 			return new Exhibit(this, m_ResultBuffer.ToString());
 		}
 
-		protected Place GetPlace(int param1)
+		protected Place GetPlace(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbPlaces(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbPlaces(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -414,7 +414,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null;
 				}
-				CheckApiException("GbPlace(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbPlace(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
@@ -423,13 +423,13 @@ namespace GbConvert
 			return new Place(this, m_ResultBuffer.ToString());
 		}
 
-		protected Tagtype GetTagtype(int param1)
+		protected Tagtype GetTagtype(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbTagType(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbTagType(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -437,7 +437,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null;
 				}
-				CheckApiException("GbTagtype(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbTagtype(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
@@ -446,13 +446,13 @@ namespace GbConvert
 			return new Tagtype(this, m_ResultBuffer.ToString());
 		}
 
-		protected Citation GetCitation(int param1)
+		protected Citation GetCitation(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbCitation(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbCitation(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -460,7 +460,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null;
 				}
-				CheckApiException("GbCitation(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbCitation(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
@@ -469,7 +469,7 @@ namespace GbConvert
 			return new Citation(this, m_ResultBuffer.ToString());
 		}
 
-		protected Source GetSource(int param1)
+		protected Source GetSource(int first)
 		{
 			int result = 1;
 			string result_string = null;
@@ -478,7 +478,7 @@ namespace GbConvert
 
 			while (result != 0) {
 				try {
-					result = Module1.GbSource(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbSource(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -486,7 +486,7 @@ namespace GbConvert
 				if (result == 1) {
 					return null; // no more sources
 				}
-				CheckApiException("GbSource(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbSource(" + first + ")", result, m_Message.ToString());
 				if (result != 0) {
 					return null; // abort - error detected
 				} else {
@@ -508,7 +508,7 @@ namespace GbConvert
 			return source;
 		}
 
-		protected Repository GetRepository(int param1)
+		protected Repository GetRepository(int first)
 		{
 			int result = 1;
 			Repository repo = null;
@@ -517,7 +517,7 @@ namespace GbConvert
 
 			while (result != 0) {
 				try {
-					result = Module1.GbRepository(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbRepository(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -525,7 +525,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null; // no more repositories
 				}
-				CheckApiException("GbRepository(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbRepository(" + first + ")", result, m_Message.ToString());
 				if (result != 0) {
                     return null; // abort - error detected
 				} else {
@@ -549,13 +549,13 @@ namespace GbConvert
 		}
 
 
-		protected Task GetTask(int param1)
+		protected Task GetTask(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbTask(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbTask(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -563,7 +563,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null;
 				}
-				CheckApiException("GbTask(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbTask(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
@@ -572,13 +572,13 @@ namespace GbConvert
 			return new Task(this, m_ResultBuffer.ToString());
 		}
 
-		protected Witness GetWitness(int param1)
+		protected Witness GetWitness(int first)
 		{
 			int result = 1;
 
 			while (result != 0) {
 				try {
-					result = Module1.GbWitness(param1, m_ResultBuffer, m_Message);
+					result = Module1.GbWitness(first, m_ResultBuffer, m_Message);
 				}
 				catch (System.Exception) {
 					result = 100;
@@ -586,7 +586,7 @@ namespace GbConvert
 				if (result == 1) {
                     return null;
 				}
-				CheckApiException("GbWitness(" + param1 + ")", result, m_Message.ToString());
+				CheckApiException("GbWitness(" + first + ")", result, m_Message.ToString());
                 if (result == 0) {
                     break; // result is valid here, so exit the loop
                 }
