@@ -171,8 +171,8 @@ namespace GEDCOM
 			}
 
 			// CHIL Records
-			foreach (string pedigree in this.Children) {
-				result.Add(new Line("CHIL", "@I" + pedigree + "@"));
+			foreach (string child in this.Children) {
+				result.Add(new Line("CHIL", "@I" + child + "@"));
 			}
 
 			// Events

@@ -8,14 +8,14 @@ namespace GEDCOM
 		protected Hashtable motherHash;
 		protected Hashtable childHash;
 
-		protected  Family CheckFull( FamilyChild family2 )
+		protected  Family CheckFull( FamilyChild familyChild )
 		{
 			Family target;
-			if( family2.Family.Father != null || family2.Family.Mother != null )
+			if( familyChild.Family.Father != null || familyChild.Family.Mother != null )
 			{
-				target = this.FindAdd( family2.Family.Father, family2.Family.Mother, null );
-				target.AddChild( family2.Child );
-				family2.Family.ID = target.ID;
+				target = this.FindAdd( familyChild.Family.Father, familyChild.Family.Mother, null );
+				target.AddChild( familyChild.Child );
+				familyChild.Family.ID = target.ID;
 			}
 			else
 				target = null;
@@ -110,13 +110,13 @@ namespace GEDCOM
 		{
 			Family target, fam;
 			IEnumerator e, e2;
-			ArrayList aryList;
+			ArrayList fatherList;
 			ArrayList motherList = null;
 
 			if( father != mother )
 			{
 				motherList = (ArrayList )this.fatherHash[father];
-				aryList = (ArrayList )this.motherHash[mother];
+				fatherList = (ArrayList )this.motherHash[mother];
 
 				if ( motherList != null )
 				{
@@ -131,9 +131,9 @@ namespace GEDCOM
 						}
 					}
 				}
-				if ( aryList != null )
+				if ( fatherList != null )
 				{
-					e2 = aryList.GetEnumerator();
+					e2 = fatherList.GetEnumerator();
 					while( e2.MoveNext())
 					{
 						fam = (Family )e2.Current;
@@ -211,20 +211,20 @@ namespace GEDCOM
 		public  FamilyChild FindAddChild( string child, string pedigree )
 		{
 			FamilyChild target;
-			ArrayList desiredChildren = null;
+			ArrayList childFamilies = null;
 
 			IEnumerator e = null;
 			FamilyChild fam2 = null;
 
-			desiredChildren = (ArrayList )this.childHash[child];
-			if ( desiredChildren == null )
+			childFamilies = (ArrayList )this.childHash[child];
+			if ( childFamilies == null )
 			{
-				desiredChildren = new ArrayList();
-				this.childHash[child] = desiredChildren;
+				childFamilies = new ArrayList();
+				this.childHash[child] = childFamilies;
 			}
 
 			target = null;
-			e = desiredChildren.GetEnumerator();
+			e = childFamilies.GetEnumerator();
 			try
 			{
 				while( e.MoveNext())
@@ -246,7 +246,7 @@ namespace GEDCOM
 			if ( target == null )
 			{
 				target = new FamilyChild( child, pedigree );
-				desiredChildren.Add( target );
+				childFamilies.Add( target );
 			}
 
 			return target;
@@ -285,7 +285,7 @@ namespace GEDCOM
 		{
 			ArrayList l = null;
 
-			ArrayList list, target;
+			ArrayList list;
 			IEnumerator e, e2;
 			Family fam, myfam;
 
@@ -326,8 +326,8 @@ namespace GEDCOM
 			{
 				while( e.MoveNext())
 				{
-					target = (ArrayList )e.Current;
-					e2 = target.GetEnumerator();
+					list = (ArrayList )e.Current;
+					e2 = list.GetEnumerator();
 					try
 					{
 						while( e2.MoveNext())

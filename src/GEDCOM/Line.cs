@@ -74,7 +74,7 @@ namespace GEDCOM {
       string line = null;
 
       splits = null;
-      string curLine = null;
+      string crlf = null;
       
       // set my children to a new ArrayList    
       m_Lines = new ArrayList();
@@ -149,9 +149,8 @@ namespace GEDCOM {
         // now test for linefeeds in the Data value - can occur with NOTE tags
 
         // split my Data on CR LF or LF CR line breaks
-        curLine = "\r\n";
-        string curLine2 = null;
-        curLine2 = "\n\r";
+        crlf = "\r\n";
+        string lfcr = "\n\r";
 
         // get the last of the "standard footnote" and cut it - so the 
         // "unknown gedcom tags are not exported here - it is copied from the source data..
@@ -166,17 +165,17 @@ namespace GEDCOM {
           }
         }
 
-        string[] SplitForeign = new string[2];
-        SplitForeign[0] = curLine;
-        SplitForeign[1] = curLine2;
+        string[] lineBreaks = new string[2];
+        lineBreaks[0] = crlf;
+        lineBreaks[1] = lfcr;
 
         // The first split uses whole CR LF or LF CR pairs as separators. When that leaves a single
         // piece, the data is split on each CR or LF character on its own, so lone LF breaks are
         // still honoured.
-        splits = m_Data.Split(SplitForeign, StringSplitOptions.None);
+        splits = m_Data.Split(lineBreaks, StringSplitOptions.None);
         if (splits.Length <= 1)
         {
-          splits = m_Data.Split(curLine.ToCharArray());
+          splits = m_Data.Split(crlf.ToCharArray());
         }
 
         // Use the first line as the data for my lines

@@ -129,15 +129,15 @@ namespace GEDCOM
 		}
 
 		public static string[] SplitLines(string longline) {
-			string newlineWindows = null, newlineUnix = null;
+			string newlineWindows = null, newlineReversed = null;
 			string[] newlines = null;
 			string[] lines = null;
 
 			newlineWindows = "\r\n";
-			newlineUnix = "\n\r";
+			newlineReversed = "\n\r";
 			newlines = new string[2];
 			newlines[0] = newlineWindows;
-			newlines[1] = newlineUnix;
+			newlines[1] = newlineReversed;
 
 			lines = longline.Split(newlines, StringSplitOptions.None);
 			if (lines.Length <= 1) {

@@ -104,7 +104,7 @@ namespace GbConvert
 		public string           m_Principal2Surety;  // *
 		public string           m_DateSurety;  // *
 		public string           m_PlaceSurety;  // *
-		public string           m_RelatonshipSurety;  // *
+		public string           m_RelationshipSurety;  // *
 		public string 		    m_Flag;           // Unknown?
 		public string 		    m_ExcludeFromReports; // * 0/1
 		public string		    m_Reference;	  //! refn  - no ref???
@@ -123,7 +123,7 @@ namespace GbConvert
 		/**
 		 * Get Source Title
 		 */
-		protected string Get_Source()
+		protected string GetSource()
 		{
 			if (m_Source != null)
 				return m_Source.m_Title;
@@ -314,7 +314,7 @@ namespace GbConvert
 				m_Principal2Surety = fields[fieldi++];
 				m_DateSurety = fields[fieldi++];
 				m_PlaceSurety = fields[fieldi++];
-				m_RelatonshipSurety = fields[fieldi++];
+				m_RelationshipSurety = fields[fieldi++];
 				m_Flag = fields[fieldi++];
 				m_ExcludeFromReports = fields[fieldi++];
 				m_Reference = fields[fieldi++];
@@ -343,9 +343,9 @@ namespace GbConvert
 		static public System.Collections.ArrayList LoadAll(GenBridge bridge)
 		{
 			Citation 	        Citation  = null;
-		    System.Collections.ArrayList AllPlaces = null;
+		    System.Collections.ArrayList allCitations = null;
 
-			AllPlaces = new System.Collections.ArrayList();
+			allCitations = new System.Collections.ArrayList();
 
 			// Get the first citation in the database
 			Citation = bridge.FirstCitation();
@@ -353,11 +353,11 @@ namespace GbConvert
 			// Loop until we run out of citations
 			while (Citation != null)
 			{
-				AllPlaces.Add(Citation);
+				allCitations.Add(Citation);
 				Citation = bridge.NextCitation();
 			}
 
-			return AllPlaces;
+			return allCitations;
 		}
 
 		//-------------------------------------------------------------
@@ -366,7 +366,7 @@ namespace GbConvert
 
 		public string Source
 		{
-			get { return Get_Source(); }
+			get { return GetSource(); }
 		}
 
 		//-------------------------------------------------------------
@@ -387,7 +387,7 @@ namespace GbConvert
 			System.Console.WriteLine("Principal2Surety : " + m_Principal2Surety);
 			System.Console.WriteLine("DateSurety : " + m_DateSurety);
 			System.Console.WriteLine("PlaceSurety : " + m_PlaceSurety);
-			System.Console.WriteLine("RelatonshipSurety : " + m_RelatonshipSurety);
+			System.Console.WriteLine("RelatonshipSurety : " + m_RelationshipSurety);
 			System.Console.WriteLine("Flag : " + m_Flag);
 			System.Console.WriteLine("ExcludeFromReports : " + m_ExcludeFromReports);
 			System.Console.WriteLine("Reference : " + m_Reference);

@@ -51,7 +51,7 @@ namespace GbConvert
 
         // =========================================
 
-        protected ValueType Get_Date()
+        protected ValueType GetDate()
         {
             return Utils.DateSpecToDateTime(m_Date);
         }
@@ -62,9 +62,9 @@ namespace GbConvert
         {
             int      index;
             string[] f = null;
-            Match    mm;       // The main match engine (used again and again throughout)
-            Match    NihMatch = null;
-            Regex    NihRex   = null;    // The match pattern
+            Match    tagMatch; // The unknown GEDCOM tag match
+            Match    noteMatch = null;
+            Regex    regex = null;       // The match pattern
 
             string[] lines = null;
             StringBuilder sb = null;
@@ -79,7 +79,7 @@ namespace GbConvert
 
             Place   p;
 
-            mm   = null;
+            tagMatch = null;
             lines = null;
             sb    = null;
 
@@ -144,17 +144,17 @@ namespace GbConvert
             // FTM needs special case for separating out NOTES from FTM place_value
             if (bridge.Format == "FTM" && m_Note != null)
             {
-                NihRex = new Regex(@"^(.*)~(.*)");  // Unpack the FTM note from the PLACE_NOTE
-                NihMatch = NihRex.Match(m_Note);    // General single-shot match
+                regex = new Regex(@"^(.*)~(.*)");  // Unpack the FTM note from the PLACE_NOTE
+                noteMatch = regex.Match(m_Note);    // General single-shot match
 
                 // The full pattern matched
-                if ((NihMatch != null) && (NihMatch.Success))
+                if ((noteMatch != null) && (noteMatch.Success))
                 {
                     lines = Utils.SplitLines(m_Note);
 
-                    m_Note = NihMatch.Groups[1].ToString();
+                    m_Note = noteMatch.Groups[1].ToString();
                     sb = new StringBuilder("");
-                    sb.Append(NihMatch.Groups[2].ToString());
+                    sb.Append(noteMatch.Groups[2].ToString());
 
                     i = 1;
                     while (i < lines.Length)
@@ -246,15 +246,15 @@ namespace GbConvert
                 lines = Utils.SplitLines(m_Note);
 
                 // The pattern to match to validate format
-                NihRex   = new Regex("Unknown GEDCOM tag:\\s+([_A-Z]+)\\s+(.*)");
+                regex = new Regex("Unknown GEDCOM tag:\\s+([_A-Z]+)\\s+(.*)");
 
-                mm   = NihRex.Match(m_Note);    // General single-shot match
+                tagMatch = regex.Match(m_Note);    // General single-shot match
 
                 // The full pattern matched
-                if ((mm != null) && (mm.Success) && (mm.Groups[1].ToString() != ""))
+                if ((tagMatch != null) && (tagMatch.Success) && (tagMatch.Groups[1].ToString() != ""))
                 {
-                    SetGEDCOMTag(mm.Groups[1].ToString());
-                    m_Note = mm.Groups[2].ToString();
+                    SetGEDCOMTag(tagMatch.Groups[1].ToString());
+                    m_Note = tagMatch.Groups[2].ToString();
 
                     // Concatinate any embedded Lines
                     if (lines.Length > 1)
@@ -358,7 +358,7 @@ namespace GbConvert
 
     // ====================================================================
 
-        public ValueType Date { get { return Get_Date(); } }
+        public ValueType Date { get { return GetDate(); } }
 
         public int Valid() { return (m_Invalid == 0) ? 1 : 0; }
 
@@ -696,8 +696,8 @@ namespace GbConvert
             string   val;
             int      count;
 
-            string[] i2;  // The main array
-            string[] f2;
+            string[] fields;  // The record's fields
+            string[] items;
 
             IEnumerator myEnum;
 
@@ -705,7 +705,7 @@ namespace GbConvert
             key = null;
             val = null;
 
-            i2 = null;
+            fields = null;
 
             myEnum = null;
 
@@ -713,15 +713,15 @@ namespace GbConvert
             m_TagHash = new Hashtable();
 
             // Strip the embedded FIELDS of the structure
-            i2 = ParseFields(fieldstr);
-            if (i2.Length > 0)
+            fields = ParseFields(fieldstr);
+            if (fields.Length > 0)
             {
-                fieldstr = i2[0];
+                fieldstr = fields[0];
             }
 
-            f2 = ParseList(fieldstr);
+            items = ParseList(fieldstr);
             count = 0;
-            myEnum = f2.GetEnumerator();
+            myEnum = items.GetEnumerator();
             while (myEnum.MoveNext()) 
             {
                 fieldstr = (string) myEnum.Current;

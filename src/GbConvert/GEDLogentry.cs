@@ -19,15 +19,15 @@ namespace GbConvert
             String[] tuples = line.Split(" \t".ToCharArray());
             ArrayList al = new ArrayList();
             int level = Int32.Parse(tuples[0]);
-            int indices = 0;
+            int skipped = 0;
             for (int i = (Int32.Parse(tuples[0]) == 0) ? 1 : 2; i < tuples.Length; i++)
             {
                 if (tuples[i].Trim() != "")
                 {
-                    LogTopple lt = new LogTopple(level, i - indices, tuples[i].Trim(), lineno, line);
+                    LogTopple lt = new LogTopple(level, i - skipped, tuples[i].Trim(), lineno, line);
                     al.Add(lt);
                 } else {
-                    indices++;
+                    skipped++;
                 }
             }
             return al;

@@ -15,7 +15,7 @@ public string m_PrimaryDeathDate ;
 public string m_FatherID ;
 public string m_FatherSurety ;
 public string m_MotherID ;
-public string m_MotehrSurety ;
+public string m_MotherSurety ;
 public string m_LastSpouseID ;
 public string m_BirthOrder ;
 public string m_LastEdited ;
@@ -54,7 +54,7 @@ public Indiv( GenBridge bridge, string fields ) : base( bridge )
 	m_FatherID = fieldValues[index++];
 	m_FatherSurety = fieldValues[index++];
 	m_MotherID = fieldValues[index++];
-	m_MotehrSurety = fieldValues[index++];
+	m_MotherSurety = fieldValues[index++];
 	m_LastSpouseID = fieldValues[index++];
 	m_BirthOrder = fieldValues[index++];
 	index++;
@@ -146,7 +146,7 @@ Console.WriteLine( "PrimaryDeathDate: " + m_PrimaryDeathDate );
 Console.WriteLine( "FatherID: " + m_FatherID );
 Console.WriteLine( "FatherSurety: " + m_FatherSurety );
 Console.WriteLine( "MotherID: " + m_MotherID );
-Console.WriteLine( "MotehrSurety: " + m_MotehrSurety );
+Console.WriteLine( "MotehrSurety: " + m_MotherSurety );
 Console.WriteLine( "LastSpouseID: " + m_LastSpouseID );
 Console.WriteLine( "BirthOrder: " + m_BirthOrder );
 Console.WriteLine( "LastEdited: " + m_LastEdited );
@@ -240,17 +240,17 @@ public Line ToGEDCOM()
 	string TitleStr;
 	ArrayList listT;
 	ArrayList listAKA;
-	ArrayList FTMIndi;
+	ArrayList listCOD;
 	Name n;
-	Name nn;
+	Name nick;
 	bool FoundMEDICAL;
 	bool FoundREFN;
 	bool GotCOD;
 
 	TitleStr = null;
 	listAKA = null;
-	nn = null;
-	FTMIndi = null;
+	nick = null;
+	listCOD = null;
 	listT = null;
 	result = null;
 	l = null;
@@ -280,10 +280,10 @@ public Line ToGEDCOM()
 			}
 		}
 
-		nn = Name.NickName(m_Names);
-		if (nn != null)
+		nick = Name.NickName(m_Names);
+		if (nick != null)
 		{
-			result.Add( new Line("NICK", nn.Tag("GivenName")) );
+			result.Add( new Line("NICK", nick.Tag("GivenName")) );
 		}
 		else
 		{
@@ -304,10 +304,10 @@ public Line ToGEDCOM()
 
 	if ((m_CauseOfDeath == null) || (m_CauseOfDeath == ""))
 	{
-		FTMIndi = EventsOfGEDCOMTag("__COD");
-		if ((FTMIndi != null) && (FTMIndi.Count > 0))
+		listCOD = EventsOfGEDCOMTag("__COD");
+		if ((listCOD != null) && (listCOD.Count > 0))
 		{
-			m_CauseOfDeath = ((Event)FTMIndi[0]).m_Note;
+			m_CauseOfDeath = ((Event)listCOD[0]).m_Note;
 		}
 	}
 	GotCOD = false;

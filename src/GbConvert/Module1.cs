@@ -78,9 +78,9 @@ namespace GbConvert
 
         internal static unsafe int showstatus(string func, int res, sbyte* b, sbyte* m)
         {
-            string str1 = new string(b);
-            string str2 = new string(m);
-            System.Console.WriteLine((string.Concat((func + ": Res: "), res.ToString()) + " buf ") + str1 + " msg " + str2);
+            string buf = new string(b);
+            string msg = new string(m);
+            System.Console.WriteLine((string.Concat((func + ": Res: "), res.ToString()) + " buf ") + buf + " msg " + msg);
             return 0;
         }
 
@@ -225,24 +225,24 @@ namespace GbConvert
                 {
                     foreach (GEDCOM.Family aFamily in aFamilyTracker.AllFamilies())
                     {
-                        GbConvert.Indiv principal = null;
-                        GbConvert.Indiv principal1 = null;
+                        GbConvert.Indiv father = null;
+                        GbConvert.Indiv mother = null;
                         if ((aFamily.Father != null) && (aFamily.Father != ""))
                         {
-                            principal = ((Indiv)(indivs[aFamily.Father]));
+                            father = ((Indiv)(indivs[aFamily.Father]));
                         }
                         if ((aFamily.Mother != null) && (aFamily.Mother != ""))
                         {
-                            principal1 = ((Indiv)(indivs[aFamily.Mother]));
+                            mother = ((Indiv)(indivs[aFamily.Mother]));
                         }
-                        if ((principal != null))
+                        if ((father != null))
                         {
-                            System.Console.Write(principal.FullName);
+                            System.Console.Write(father.FullName);
                         }
                         System.Console.Write("|");
-                        if ((principal1 != null))
+                        if ((mother != null))
                         {
-                            System.Console.Write(principal1.FullName);
+                            System.Console.Write(mother.FullName);
                         }
                         System.Console.WriteLine();
                     }
@@ -297,21 +297,21 @@ namespace GbConvert
                     logWriter.WriteLine("  Total families detected: {0}", families.Count);
                     logWriter.Flush();
                 }
-                foreach (GEDCOM.Family TheFamily in families)
+                foreach (GEDCOM.Family family in families)
                 {
                     GbConvert.Indiv father;
                     GbConvert.Indiv mother;
-                    if ((!GEDCOM.Utils.IsEmptyField(TheFamily.Father) && indivs.ContainsKey(TheFamily.Father)))
+                    if ((!GEDCOM.Utils.IsEmptyField(family.Father) && indivs.ContainsKey(family.Father)))
                     {
-                        father = ((Indiv)(indivs[TheFamily.Father]));
+                        father = ((Indiv)(indivs[family.Father]));
                     }
                     else
                     {
                         father = null;
                     }
-                    if ((!GEDCOM.Utils.IsEmptyField(TheFamily.Mother) && indivs.ContainsKey(TheFamily.Mother)))
+                    if ((!GEDCOM.Utils.IsEmptyField(family.Mother) && indivs.ContainsKey(family.Mother)))
                     {
-                        mother = ((Indiv)(indivs[TheFamily.Mother]));
+                        mother = ((Indiv)(indivs[family.Mother]));
                     }
                     else
                     {
@@ -319,9 +319,9 @@ namespace GbConvert
                     }
                     if (((father != null) && (father.m_Sex == "F")) || ((mother != null) && (mother.m_Sex == "M")))
                     {
-                        TheFamily.SwapParents();
+                        family.SwapParents();
                     }
-                    aDoc.Add(TheFamily.ToGEDCOM());
+                    aDoc.Add(family.ToGEDCOM());
                 }
                 foreach (GbConvert.Source source in mBridge.Sources)
                 {
@@ -345,18 +345,18 @@ namespace GbConvert
 
         internal static int datetest(string file)
         {
-            string line1, ret;
+            string line, ret;
             System.IO.StreamReader reader = null;
             reader = new System.IO.StreamReader(file);
             for (; ; )
             {
-                line1 = reader.ReadLine();
-                if ((line1 == null))
+                line = reader.ReadLine();
+                if ((line == null))
                 {
                     break;
                 }
-                ret = GEDCOM.Utils.ParseDateSpec(line1);
-                System.Console.WriteLine(line1 + " --- " + ret);
+                ret = GEDCOM.Utils.ParseDateSpec(line);
+                System.Console.WriteLine(line + " --- " + ret);
             }
             reader.Close();
             return 0;
@@ -412,20 +412,20 @@ namespace GbConvert
 
         internal static void EnumerateWild(string inpath, ArrayList infiles)
         {
-            string path2;
+            string directory;
             int i;
             System.IO.FileInfo info;
             string name = null;
             System.IO.FileInfo[] list;
             System.IO.DirectoryInfo dir = null;
             name = System.IO.Path.GetFileName(inpath);
-            path2 = System.IO.Path.GetDirectoryName(inpath);
-            if ((((path2 == null) || (path2 == ""))))
+            directory = System.IO.Path.GetDirectoryName(inpath);
+            if ((((directory == null) || (directory == ""))))
             {
-                path2 = System.IO.Directory.GetCurrentDirectory();
+                directory = System.IO.Directory.GetCurrentDirectory();
             }
-            System.Console.WriteLine("filename {0} directory {1}", name, path2);
-            dir = new System.IO.DirectoryInfo(path2);
+            System.Console.WriteLine("filename {0} directory {1}", name, directory);
+            dir = new System.IO.DirectoryInfo(directory);
             list = dir.GetFiles(name);
             i = 0;
             while ((i < list.Length))
@@ -468,7 +468,7 @@ namespace GbConvert
 
         internal static string FindMainFile(string tempFolder, string infile)
         {
-            int i2;
+            int i;
             System.IO.FileInfo file;
             string name = null;
             System.IO.DirectoryInfo dir = null;
@@ -476,16 +476,16 @@ namespace GbConvert
             name = System.IO.Path.GetFileNameWithoutExtension(infile);
             dir = new System.IO.DirectoryInfo(tempFolder);
             list = dir.GetFiles("*.*");
-            i2 = 0;
-            while ((i2 < list.Length))
+            i = 0;
+            while ((i < list.Length))
             {
-                file = list[i2];
+                file = list[i];
                 if ((GbConvert.ApiObject.FormatForExtension(System.IO.Path.GetExtension(file.FullName)) > 0))
                 {
                     System.Console.WriteLine("Main file for {0} is {1}", infile, file.FullName);
                     return file.FullName;
                 }
-                i2 = 1 + i2;
+                i = 1 + i;
             }
             System.Console.WriteLine("FindMainFile: Unable to find main file at {0} input file {1}", tempFolder, infile);
             return null;
@@ -494,14 +494,14 @@ namespace GbConvert
 
         internal static string ExtractZipFile(string infile)
         {
-            string empty;
+            string tempFolder;
             Ionic.Zip.ZipFile z = null;
             try
             {
                 z = Ionic.Zip.ZipFile.Read(infile);
-                empty = GetTempFolder();
-                z.ExtractAll(empty);
-                return FindMainFile(empty, infile);
+                tempFolder = GetTempFolder();
+                z.ExtractAll(tempFolder);
+                return FindMainFile(tempFolder, infile);
             }
             catch (Exception ex)
             {
@@ -540,10 +540,10 @@ namespace GbConvert
 
         internal static string LogFilePath()
         {
-            string path1 = null;
-            path1 = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            string assemblyPath = null;
+            assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
             string logPath;
-            logPath = ((((System.IO.Path.GetDirectoryName(path1) + System.IO.Path.DirectorySeparatorChar) + System.IO.Path.GetFileNameWithoutExtension(path1)) + ".LOG"));
+            logPath = ((((System.IO.Path.GetDirectoryName(assemblyPath) + System.IO.Path.DirectorySeparatorChar) + System.IO.Path.GetFileNameWithoutExtension(assemblyPath)) + ".LOG"));
             return logPath;
         }
 
@@ -562,7 +562,7 @@ namespace GbConvert
             ret = 0;
             logWriter = null;
             file = null;
-            int nfiles;
+            int failures;
             System.Collections.ArrayList infiles = null;
             bool logIt;
             string outfile;
@@ -619,7 +619,7 @@ namespace GbConvert
                     logWriter.WriteLine("** Starting conversion at {0} **", timeNow);
                     logWriter.Flush();
                 }
-                nfiles = 0;
+                failures = 0;
                 ret = 0;
                 total = infiles.Count;
                 foreach (string listedFile in infiles)
@@ -637,7 +637,7 @@ namespace GbConvert
                         }
                         catch (Exception ex1)
                         {
-                            nfiles = 1 + nfiles;
+                            failures = 1 + failures;
                             ret = -2;
                             if ((logWriter != null))
                             {
@@ -655,7 +655,7 @@ namespace GbConvert
                     }
                     else
                     {
-                        nfiles = 1 + nfiles;
+                        failures = 1 + failures;
                         ret = -3;
                         if ((logWriter != null))
                         {
@@ -668,7 +668,7 @@ namespace GbConvert
                 {
                     logWriter.Close();
                 }
-                if ((!(nfiles == 0)))
+                if ((!(failures == 0)))
                 {
                     if ((total != 1))
                     {

@@ -35,21 +35,21 @@ namespace GbConvert
     public static System.Collections.ArrayList LoadAll(GenBridge bridge)
 		{ 
 			Witness recwitness = null;
-			System.Collections.ArrayList recwitnesssAll = null;
+			System.Collections.ArrayList witnessesAll = null;
 
-			recwitnesssAll = new System.Collections.ArrayList();
+			witnessesAll = new System.Collections.ArrayList();
 
 			// for the records let's add to the arraylist
       recwitness = bridge.FirstWitness();
 			// Loops until the bridge returns null and keeps the bridge's order.
 			while (recwitness != null)
 			{
-			  recwitnesssAll.Add(recwitness);
+			  witnessesAll.Add(recwitness);
 
 			  recwitness = bridge.NextWitness();
 			}
 
-			return recwitnesssAll;
+			return witnessesAll;
 		}
 	
 		public void Dump()
